@@ -93,6 +93,7 @@ public class LeaderboardPanelController : PopupWindow
     {
         base.Awake();
         MovePanelToInactivePosition();
+        ReachedScrollerEnd += (bottom, rank) => PF_GameData.GetLeaderboardPage("RankPoints", bottom, rank, entries => ShowMoreEntries(entries, bottom));
     }
 
     public override void Show()
@@ -100,6 +101,8 @@ public class LeaderboardPanelController : PopupWindow
         base.Show();
         // Each opening restarts the background cycle from the first sprite.
         CurrentLeaderboardEntryImageIndex = 0;
+        if (leaderboardEntryPanels.Count == 0)
+            PF_GameData.GetLeaderboardAroundUser("RankPoints", (entries, position) => { LoadAroundUser(entries, position); ShowEntriesAroundUser(); });
     }
 
 
