@@ -100,6 +100,7 @@ namespace UnityEngine
             {
                 clone = CloneHierarchy(sourceGo, map, pairs);
                 foreach (var (src, dst) in pairs) CopyFields(src, dst, map);
+                foreach (var (_, dst) in pairs) Engine.ComponentAdded(dst);
                 clone.name = sourceGo.name + "(Clone)";
                 Transform t = clone.transform;
                 if (position.HasValue)
