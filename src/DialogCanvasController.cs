@@ -173,7 +173,7 @@ public class DialogCanvasController : Singleton<DialogCanvasController>
     /// Raises a prompt with a callback action returning a string to define the new person's name.
     /// </summary>
     public void RequestNamePrompt(
-        UnityAction<string> onConfirmCallback, int maxLength, string startingText, UnityEvent closingEvent, bool withShade)
+        UnityAction<string> onConfirmCallback, int maxLength, string startingText, UnityEvent closingEvent, bool withShade = true)
     {
         // There is no already-open check here; each call adds another listener to closingEvent.
         namePrompt.Show(onConfirmCallback, maxLength, startingText, closingEvent);
@@ -186,7 +186,7 @@ public class DialogCanvasController : Singleton<DialogCanvasController>
     /// <summary>
     /// Raises an error message dialog with a title and a body.
     /// </summary>
-    public void RequestErrorPrompt(string title, string body, bool withShade, UnityAction onHidden)
+    public void RequestErrorPrompt(string title, string body, bool withShade = true, UnityAction onHidden = null)
     {
         // While an error is shown, new errors are dropped along with their onHidden action.
         if (!errorPrompt.gameObject.activeSelf)
@@ -220,7 +220,7 @@ public class DialogCanvasController : Singleton<DialogCanvasController>
     /// <summary>
     /// Raises an info dialog with a title and a body.
     /// </summary>
-    public void RequestInfoDialog(string title, string body, bool isHideable, bool withShade)
+    public void RequestInfoDialog(string title, string body, bool isHideable = false, bool withShade = false)
     {
         infoDialog.Show(title, body, isHideable);
         if (withShade)

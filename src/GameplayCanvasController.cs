@@ -163,7 +163,7 @@ public class GameplayCanvasController : Singleton<GameplayCanvasController>
         lobby.gameObject.SetActive(false);
     }
 
-    public void ShowExperienceBar(int amountToFill, UnityAction onSliderEndReachedCallback, UnityAction onFinalDestinationReachedCallback)
+    public void ShowExperienceBar(int amountToFill, UnityAction onSliderEndReachedCallback = null, UnityAction onFinalDestinationReachedCallback = null)
     {
         experienceBar.Activate(amountToFill, onSliderEndReachedCallback, onFinalDestinationReachedCallback);
     }

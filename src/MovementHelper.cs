@@ -30,7 +30,7 @@ public static class MovementHelper
     /// <summary>
     /// t to the power; power 2 and t 0.5 give 0.25.
     /// </summary>
-    public static float InEase(float t, float power)
+    public static float InEase(float t, float power = 2)
     {
         return Mathf.Pow(t, power);
     }
