@@ -210,7 +210,7 @@ public class BotManager : MonoBehaviour
 
     private bool HasRecentlyCollided()
     {
-        return botPlayerManager.hasRecentlyCollided;
+        return botPlayerManager.playerCollisionHandler.HasRecentlyCollided();
     }
 
     private bool HasFreshCalculatedPath()
@@ -331,7 +331,7 @@ public class BotManager : MonoBehaviour
     {
         PowerUp enemyPowerUp = target.GetComponent<PowerUpManager>().ActivePowerUp;
 
-        if (!target.isOverTerrain)
+        if (!target.IsOverTerrain)
             return 0f;
 
         if (enemyPowerUp != null)

@@ -7,4 +7,8 @@ public class GhostPowerUp : PowerUp
     {
         return "Ghost";
     }
+
+    protected override void OnPowerUpEnable() { }
+
+    protected override void OnPowerUpDisable() { }
 }

@@ -102,7 +102,7 @@ public class dashAbility : PunBehaviour
         // Charge resets, so the next dash starts again from the minimum.
         Distance = MinDistance;
         Speed = MinSpeed;
-        InputHandler.Instance.isLocked = false;
+        InputHandler.Instance.isUnlocked = true;
     }
 
     [PunRPC]

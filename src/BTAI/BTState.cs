@@ -1,0 +1,5 @@
+namespace BTAI {
+
+  public enum BTState { Failure, Success, Continue, Abort }
+
+}
