@@ -1,0 +1,40 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts the game afresh through the example's own scene builders and drives it as a player would.
+/// </summary>
+public abstract class World : IDisposable
+{
+    static bool registered;
+
+    protected World()
+    {
+        Engine.Reset();
+        if (!registered) { Scenes.Register(); registered = true; }
+    }
+
+    public void Dispose() => Engine.Reset();
+
+    /// <summary>Loads the Launcher and waits for the device-id sign-in to reach the main menu.</summary>
+    protected static void StartToMainMenu()
+    {
+        SceneManager.LoadScene("Launcher");
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "SmallMainMenu_quavitia" && PhotonNetwork.connected, 20));
+        Engine.RunSeconds(1);
+    }
+
+    protected static void Click(string path) => Run("click " + path);
+    protected static void Type(string path, string text) => Run("type " + path + " " + text);
+    protected static void Run(string command) => Assert.True(EngineConsole.Execute(command));
+    protected static string Screen(string path = null) => EngineConsole.Show(path);
+    protected static GameObject Find(string path) => EngineConsole.FindPath(path);
+    protected static T Get<T>(string path) => Find(path).GetComponent<T>();
+
+    protected static void NoExceptions() => Assert.Empty(Engine.Exceptions.Select(e => e.ToString()));
+}
