@@ -253,6 +253,7 @@ public class GameplayController : PunBehaviourSingleton<GameplayController> {
 
 	public override void OnJoinedRoom() {
 		isDeathmatch = (bool)(PhotonNetwork.room.CustomProperties["dm"]);
+		PunBehaviourSingleton<SceneController>.Instance.RequestPhotonRandomMap();
 	}
 
 	public override void OnLeftRoom() {

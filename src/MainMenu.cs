@@ -17,6 +17,7 @@ public class MainMenu : PunBehaviour
     public UnityEvent connectedToPhoton;
 
     public GameObject mainMenuCamera;
+    public GameObject gameplayObjects;
 
     bool nameReceivedFromServer = false;
     private void OnEnable()
@@ -88,6 +89,14 @@ public class MainMenu : PunBehaviour
 
 	public void PlayGame() {
         Debug.LogWarning("photonConnected: " + PhotonNetwork.connected);
+        Singleton<DialogCanvasController>.Instance.RequestGameModePanel(() => StartGame(true), () => StartGame(false), true);
+    }
+
+    void StartGame(bool deathmatch)
+    {
+        // The gameplay objects wake here, so the mode is set between their Awake and Start.
+        gameplayObjects.SetActive(true);
+        PunBehaviourSingleton<GameplayController>.Instance.isDeathmatch = deathmatch;
     }
 
 
