@@ -92,8 +92,8 @@ public static partial class Scenes
         LeaderboardPanelController leaderboard = Popup<LeaderboardPanelController>(c, "LeaderboardPanel", l =>
         {
             GameObject view = Ui("ScrollView", l.transform, default, new Vector2(600, 500));
-            l.leaderboardPanel = view;
-            l.contentsTransform = (RectTransform)Ui("Content", view.transform, default, new Vector2(600, 0)).transform;
+            l.leaderboardPanel = Ui("Content", view.transform, default, new Vector2(600, 3000));
+            l.contentsTransform = (RectTransform)l.leaderboardPanel.transform;
             l.scrollRect = view.Add<ScrollRect>(s => { s.content = l.contentsTransform; s.viewport = (RectTransform)view.transform; s.horizontal = false; });
             l.ownRankText = Label(l.transform, "OwnRank");
             l.leaderboardEntryImages = new[] { Sprite("EntryLight"), Sprite("EntryDark") };

@@ -35,11 +35,11 @@ public class AccountPanelController : MonoBehaviour
 
     public void Show(string name)
     {
+        // Activated first: the button labels are looked up among active children.
+        gameObject.SetActive(true);
         nameText.text = name;
         SetFacebookButtonState();
         SetGoogleButtonState();
-
-        gameObject.SetActive(true);
     }
 
     public void Hide()

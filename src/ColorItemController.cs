@@ -17,7 +17,7 @@ public class ColorItemController : ChestItemController
 
 	public void SetColor(string colorId)
 	{
-		
+		colorObject.GetComponent<Renderer>().material.color = ColorManager.indexedColors[colorId];
 	}
 
 	private void OnMouseDown()

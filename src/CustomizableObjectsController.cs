@@ -53,7 +53,18 @@ public class CustomizableObjectsController : MonoBehaviour
 
     void HandleCallbackSuccess(string details, PlayFabAPIMethods method, MessageDisplayStyle displayStyle)
     {
-
+        if ((method == PlayFabAPIMethods.GetUserData && details == "readonly") || method == PlayFabAPIMethods.PurchaseItem)
+        {
+            modelSwitcher.SetObjectsStatus();
+        }
+        if (method == PlayFabAPIMethods.GetUserInventory)
+        {
+            modelSwitcher.SetModelFromPlayerData();
+            if (!IsInitialized)
+            {
+                InitializeNavigationButtons();
+            }
+        }
     }
 
     public void ChangeCurrentPartTypeToHorns()

@@ -4,7 +4,7 @@ using DG.Tweening;
 //  We don't use static class in case we want to save these settings
 public class GameSettings
 {
-    bool _IsMusicOn;
+    bool _IsMusicOn = true;
     public bool IsMusicOn
     {
         get

@@ -23,6 +23,7 @@ public class MainMenu : PunBehaviour
     private void OnEnable()
     {
         PF_Bridge.OnPlayfabCallbackSuccess += HandleCallbackSuccess;
+        PF_FriendsData.CurrentStatus = FriendEntry.UserStatus.InMainMenu;
         // Title data comes first; its success callback starts all the player data requests below.
         PF_GameData.GetTitleData();
     }
@@ -37,6 +38,10 @@ public class MainMenu : PunBehaviour
             // opening callback.
             uiController.UpdateGoldDisplay();
         }
+        if (method == PlayFabAPIMethods.PurchaseItem)
+        {
+            InventoryUpdated();
+        }
         if (method == PlayFabAPIMethods.GetTitleData_General)
         {
             PF_PlayerData.GetUserStatistics();
@@ -46,6 +51,7 @@ public class MainMenu : PunBehaviour
             PF_PlayerData.GetUserReadOnlyData();
 
             PF_GameData.GetCatalogItems();
+            PF_FriendsData.GetFriendsList();
         }
 
         // The account info and the Photon connection can arrive in either order; both paths set
@@ -138,9 +144,6 @@ public class MainMenu : PunBehaviour
         // A full rect uses the whole screen while a chest is being viewed.
         StartCoroutine(ScaleCamera(new Rect(0, 0, 1, 1)));
         uiController.HideMainCanvas();
-
-        // Fetches the inventory again so the panel and gold amount show what the chest gave.
-        PF_PlayerData.GetUserInventory(false);
     }
 
     void SpawnChest()
@@ -154,6 +157,9 @@ public class MainMenu : PunBehaviour
         // Returning to x = 0.4 shifts the view to the right to make room for the menu UI.
         StartCoroutine(ScaleCamera(new Rect(0.4f, 0, 1, 1)));
         uiController.ShowMainCanvas();
+
+        // Fetches the inventory again, now that the chest is unlocked, so the panel and gold amount show what it gave.
+        PF_PlayerData.GetUserInventory(false);
     }
 
     public void HideUI()

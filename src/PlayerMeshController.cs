@@ -29,6 +29,12 @@ public class PlayerMeshController : Photon.PunBehaviour
     [PunRPC]
     private void LoadModel(int index)
     {
+        if (ramObject != null)
+        {
+            Destroy(ramObject);
+        }
+        ramObject = Instantiate(ramPrefabs[index], transform);
+        SetVisibility(true);
     }
 
     public void SetVisibility(bool isVisible)

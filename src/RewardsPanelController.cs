@@ -33,9 +33,8 @@ public class RewardsPanelController : MonoBehaviour
             openChestButton.interactable = true;
         }
 
-        // The callback is added, not replaced, so each further Initialize call adds one more
-        // invocation.
-        chestOpeningInitiated += chestOpeningCallback;
+        // The callback replaces the previous one, so repeated Initialize calls keep one invocation.
+        chestOpeningInitiated = chestOpeningCallback;
 
         SetChestSlots();
     }

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using PlayFab;
+using PlayFab.ClientModels;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -35,6 +38,21 @@ public abstract class World : IDisposable
     protected static string Screen(string path = null) => EngineConsole.Show(path);
     protected static GameObject Find(string path) => EngineConsole.FindPath(path);
     protected static T Get<T>(string path) => Find(path).GetComponent<T>();
+
+    /// <summary>Signs another player in through the client API, names them and sets their rank points, then signs the device back in.</summary>
+    protected static void OtherPlayer(string id, string displayName, int rankPoints = 0)
+    {
+        PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = id, CreateAccount = true }, r =>
+        {
+            PlayFabClientAPI.UpdateUserTitleDisplayName(new UpdateUserTitleDisplayNameRequest { DisplayName = displayName }, null, null);
+            PlayFabClientAPI.UpdatePlayerStatistics(new UpdatePlayerStatisticsRequest
+            {
+                Statistics = new List<StatisticUpdate> { new StatisticUpdate { StatisticName = "RankPoints", Value = rankPoints } }
+            }, null, null);
+            PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = SystemInfo.deviceUniqueIdentifier, CreateAccount = false }, null, null);
+        }, null);
+        Engine.RunFrames(20);
+    }
 
     protected static void NoExceptions() => Assert.Empty(Engine.Exceptions.Select(e => e.ToString()));
 }

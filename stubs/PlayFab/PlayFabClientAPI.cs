@@ -1,5 +1,6 @@
 // Stand-in for the PlayFab SDK's PlayFabClientAPI: each call reaches the in-process title (PlayFabTitle) on a later frame,
-// as a copy through JSON like a request on the wire, and its answer comes back to the callback the same way.
+// as a copy through JSON like a request on the wire, and its answer comes back to the callback the same way, a tenth of a
+// second later (as a round trip takes).
 using System;
 using PlayFab.ClientModels;
 using PlayFab.Json;
@@ -9,6 +10,8 @@ namespace PlayFab
 {
     public static class PlayFabClientAPI
     {
+        const int LatencyFrames = 6;
+
         public static bool IsClientLoggedIn() => PlayFabTitle.session != null;
 
         static void Call<TRequest, TResult>(TRequest request, Func<TRequest, TResult> handle, Action<TResult> onSuccess, Action<PlayFabError> onError)
@@ -28,7 +31,7 @@ namespace PlayFab
                     return;
                 }
                 onSuccess?.Invoke(JsonWrapper.DeserializeObject<TResult>(answer));
-            });
+            }, LatencyFrames);
         }
 
         public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback)

@@ -71,6 +71,9 @@ namespace UnityEngine
             return !Application.QuitRequested;
         }
 
+        /// <summary>The click command on an object itself (for objects that share a path).</summary>
+        public static void Click(GameObject go) => ClickObject(go);
+
         static void Key(List<string> args)
         {
             if (!Enum.TryParse(args[1], true, out KeyCode key)) { Console.Out.WriteLine("unknown key: " + args[1]); return; }
