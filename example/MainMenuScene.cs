@@ -47,6 +47,7 @@ public static partial class Scenes
         Transform c = canvas.transform;
         MainMenuCanvasController ui = canvas.gameObject.Add<MainMenuCanvasController>(u => u.mainCanvas = canvas);
         MainMenu menu = Go("MainMenu").Add<MainMenu>(m => { m.uiController = ui; m.mainMenuCamera = cameraRig; });
+        menu.gameplayObjects = Gameplay();
 
         GameObject top = Ui("TopPanel", c);
         GameObject gold = Ui("GoldPanel", top.transform);

@@ -249,7 +249,7 @@ public class BotManager : MonoBehaviour
 
     private bool HasSpaceAhead()
     {
-        return !hasSpaceAhead;
+        return hasSpaceAhead;
     }
 
     #endregion
@@ -410,7 +410,7 @@ public class BotManager : MonoBehaviour
     {
         // NavMesh.Raycast returns true when it meets a navmesh edge, so the flag is true when no
         // edge was hit.
-        hasSpaceAhead = !NavMesh.Raycast(transform.position, transform.forward * edgeTestRaycastLength, out hit, NavMesh.AllAreas);
+        hasSpaceAhead = !NavMesh.Raycast(transform.position, transform.position + transform.forward * edgeTestRaycastLength, out hit, NavMesh.AllAreas);
     }
 
     /// <summary>

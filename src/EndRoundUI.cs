@@ -68,9 +68,9 @@ public class EndRoundUI : MonoBehaviour
 
     private IEnumerator DisplayEndRoundLeaderboard()
     {
-        int numPlayers = PunBehaviourSingleton<GameplayController>.Instance.gameModel.playersList.Count;
-        // Capped at 3, so leaderboardEntries needs at least three slots and sortedPlayers at least
-        // numEntries players.
+        int numPlayers = PunBehaviourSingleton<GameplayController>.Instance.GetSortedPlayers(false).Count;
+        // Capped at 3, so leaderboardEntries needs at least three slots; bots are left out, as from
+        // sortedPlayers below.
         int numEntries = (numPlayers > 3) ? 3 : numPlayers;
 
         yield return new WaitForSeconds(2.0f);

@@ -29,7 +29,7 @@ public class ExperienceBarController : MonoBehaviour
     {
         if (experienceText == null)
         {
-            experienceText = GetComponentInChildren<UnityEngine.UI.Text>();
+            experienceText = GetComponentInChildren<UnityEngine.UI.Text>(true);
         }
 
         // Starting fill is current-level experience over the amount needed, e.g. 250 of 1000 gives

@@ -29,7 +29,7 @@ public class PlayerCollisionHandler : MonoBehaviour
     public bool hidingContact;
     public float samePlayerCollisionDelay=0.4f;
     public float lastPlayerContactPeriod=6;
-    float timeSinceLastContact;
+    float timeSinceLastContact = Mathf.Infinity;
     /// <summary>
     /// Setting this restarts the lastPlayerContactPeriod window, after which the contact is
     /// forgotten.
@@ -187,7 +187,6 @@ public class PlayerCollisionHandler : MonoBehaviour
     void HandleMapPvpCollisionMechanics() {
     }
     public bool HasRecentlyCollided() {
-        // Also true before any contact, since the timer starts at zero.
         return timeSinceLastContact < 1;
     }
 }

@@ -148,7 +148,8 @@ public class PlayerManager : Photon.PunBehaviour
 
     /// <summary>
     /// Each new map starts a lobby whose slots were emptied at the last round's end: every copy
-    /// takes its slot again with fresh stats, and the master places its bots.
+    /// takes its slot again with fresh stats, and the master places its bots, whose BotManager
+    /// wakes again to find the new map's escape and elevator.
     /// </summary>
     void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
@@ -159,6 +160,11 @@ public class PlayerManager : Photon.PunBehaviour
         Singleton<GameplayCanvasController>.Instance.lobby.TryAddPlayer(photonView.viewID);
         if (isBot && PhotonNetwork.isMasterClient)
             Respawn(true);
+        if (isBot)
+        {
+            GetComponent<BotManager>().enabled = false;
+            GetComponent<BotManager>().enabled = true;
+        }
     }
 
     void OnLocalPlayerReady()

@@ -172,14 +172,13 @@ namespace UnityEngine
                         foreach (Component c in g.components.ToArray()) Deactivate(c, true);
                 foreach (GameObject g in all)
                     foreach (Component c in g.components.ToArray())
-                    {
                         if (c is MonoBehaviour mb)
                         {
                             StopAllCoroutines(mb);
                             if (mb.awoken) Send(mb, "OnDestroy", null);
                         }
-                        c.destroyed = true;
-                    }
+                foreach (GameObject g in all)
+                    foreach (Component c in g.components) c.destroyed = true;
                 Transform t = go.transform;
                 if (t.parentRaw != null) t.parentRaw.children.Remove(t);
                 t.parentRaw = null;
