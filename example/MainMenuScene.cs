@@ -169,6 +169,13 @@ public static partial class Scenes
 
     static IEnumerable<Achievement> Achievements()
     {
-        yield return Asset<IntAchievement>("LeverMaster", a => { a.image = Sprite("LeverMaster"); a.description = "Pull the lever 3 times in one round."; });
+        yield return Asset<IntAchievement>("LeverMaster", a =>
+        {
+            a.image = Sprite("LeverMaster");
+            a.description = "Pull the lever 3 times in one round.";
+            a.property = new AchievementProperty<int> { name = "LeverHits" };
+            a.greaterThan = true;
+            a.comparisonValue = 3;
+        });
     }
 }

@@ -9,27 +9,6 @@ using State = GameplayController.GameState;
 
 public class MatchTests : World
 {
-    const string Canvas = "Gameplay/GameplayCanvas/", Lobby = Canvas + "Lobby/";
-
-    static GameplayController Game => GameplayController.Instance;
-
-    /// <summary>From the main menu to the map's lobby: a name, Play, the game mode.</summary>
-    static void EnterLobby(string mode)
-    {
-        Type("Managers/DialogCanvas/NamePrompt/NameInput", "Rambo");
-        Click("Managers/DialogCanvas/NamePrompt/ConfirmButton");
-        Engine.RunSeconds(1);
-        Click("MainCanvas/PlayButton");
-        Click("Managers/DialogCanvas/GameModePanel/" + mode + "Button");
-        Assert.True(Engine.RunUntil(() => Find(Lobby + "Slot0").activeSelf, 10));
-    }
-
-    static void ReadyAndPlay()
-    {
-        Click(Lobby + "ReadyButton");
-        Assert.True(Engine.RunUntil(() => Game.gameState == State.GameRunning, 15));
-    }
-
     [Fact]
     public void PlayFindsAMatchWhoseLobbyStartsIt()
     {

@@ -8,8 +8,6 @@ using Xunit;
 
 public class MenuTests : World
 {
-    const string Dialogs = "Managers/DialogCanvas/";
-
     static void SignInWith(string button)
     {
         SceneManager.LoadScene("Launcher");

@@ -32,6 +32,27 @@ public abstract class World : IDisposable
         Engine.RunSeconds(1);
     }
 
+    protected const string Canvas = "Gameplay/GameplayCanvas/", Lobby = Canvas + "Lobby/", Dialogs = "Managers/DialogCanvas/";
+
+    protected static GameplayController Game => GameplayController.Instance;
+
+    /// <summary>From the main menu to the map's lobby: a name, Play, the game mode.</summary>
+    protected static void EnterLobby(string mode)
+    {
+        Type(Dialogs + "NamePrompt/NameInput", "Rambo");
+        Click(Dialogs + "NamePrompt/ConfirmButton");
+        Engine.RunSeconds(1);
+        Click("MainCanvas/PlayButton");
+        Click(Dialogs + "GameModePanel/" + mode + "Button");
+        Assert.True(Engine.RunUntil(() => Find(Lobby + "Slot0").activeSelf, 10));
+    }
+
+    protected static void ReadyAndPlay()
+    {
+        Click(Lobby + "ReadyButton");
+        Assert.True(Engine.RunUntil(() => Game.gameState == GameplayController.GameState.GameRunning, 15));
+    }
+
     protected static void Click(string path) => Run("click " + path);
     protected static void Type(string path, string text) => Run("type " + path + " " + text);
     protected static void Run(string command) => Assert.True(EngineConsole.Execute(command));
