@@ -171,11 +171,11 @@ public static partial class Scenes
         ram.Add<DashCommandReceiver>();
         ram.Add<PlayerModelController>(m =>
         {
-            m.ramPrefabs = Enumerable.Range(0, 5).Select(i => Prefab("RamModel" + i, () => RamModel(null, "Ram" + i))).ToList();
+            m.ramPrefabs = Enumerable.Range(0, 5).Select(i => Prefab("RamModel" + i, () => Ragdoll(RamModel(null, "Ram" + i)))).ToList();
             m.footprintCreatorPrefab = Prefab("FootprintCreator", () => Go("FootprintCreator"));
         });
         ram.Add<PlayerManager>(p => { p.isBot = bot; p.HitParticleSystem = Prefab("HitParticles", () => Go("HitParticles").Add<ParticleSystem>().gameObject); });
-        ram.Add<PowerUpManager>();
+        PowerUps(ram, bot);
         ram.Add<PlayerCollisionHandler>();
         ram.Add<CollisionHandler>();
         GameObject look = RamModel(ram.transform, "Look");

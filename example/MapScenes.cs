@@ -5,8 +5,8 @@ using static Build;
 public static partial class Scenes
 {
     /// <summary>A map: an island of tiles that TerrainManager flies in (and drops in Ram Royale), four spawn points, the camera
-    /// rig, a rock and a crate, collectible points and the death trigger below; BlockMap1 adds its river and escape point,
-    /// DesertMap its elevator floor.</summary>
+    /// rig, a rock and a crate, collectible points, the props and the death trigger below; BlockMap1 adds its river and escape
+    /// point, DesertMap its elevator floor.</summary>
     static void Map(string name)
     {
         TerrainManager terrain = Go("TerrainManager").Add<PhotonView>().gameObject.Add<TerrainManager>(t =>
@@ -45,14 +45,13 @@ public static partial class Scenes
             spawn.Add<BoxCollider>(b => { b.size = new Vector3(1.5f, 1, 1.5f); b.isTrigger = true; });
             spawn.Add<SpawnPoint>(s => s.id = i);
         }
-        // The collectibles' prefabs come with their own job; until they are registered the points stay asleep.
+        Collectibles();
         foreach (float x in new[] { -4f, 4f })
         {
             GameObject point = Go("CollectibleSpawnPoint", null, new Vector3(x, 1, 0));
-            point.SetActive(Resources.Load<GameObject>("Coin") != null);
             point.Add<Rigidbody>(r => r.isKinematic = true);
             point.Add<SphereCollider>(s => s.isTrigger = true);
-            point.Add<CollectibleSpawnPoint>();
+            point.Add<CollectibleSpawnPoint>(p => p.AvailableCollectibles = new System.Collections.Generic.List<string>(collectibleKinds));
         }
 
         GameObject rig = Go("CameraRig");
@@ -65,11 +64,108 @@ public static partial class Scenes
         Go("DeathTrigger", null, new Vector3(0, -8, 0)).Add<BoxCollider>(b => { b.size = new Vector3(200, 2, 200); b.isTrigger = true; })
             .gameObject.Add<DeathTrigger>(d => d.DissolveMat = Material("Dissolve"));
 
+        Props(name, tiles, terrain.winnerTransform);
         if (name == "BlockMap1")
         {
             Go("River", null, new Vector3(0, 0.5f, -10), "Water").Add<BoxCollider>(b => { b.size = new Vector3(24, 1, 2); b.isTrigger = true; });
             Go("WaterfallEscapeTransform", null, new Vector3(0, 0.5f, 4));
         }
         if (name == "DesertMap") Go("ElevatorFloor", null, new Vector3(0, 0, -8));
+    }
+
+    /// <summary>The hazards and props. Every map: a bush, a tree, a fallen trunk and leaf lying across two tiles (they burst
+    /// when their tile falls away), and at the centre the lever, wired to send the cart out of the tunnel and open its door;
+    /// the desert adds its bird, the winter map its lamp and Santa (on the lever too), the block map its mud and rock cannon.</summary>
+    static void Props(string name, GameObject[] tiles, Transform winner)
+    {
+        Resource("Cart", Cart);
+        Resource("BirdPoo", () => Go("BirdPoo").Add<PhotonView>().gameObject.Add<Rigidbody>().gameObject.Add<SphereCollider>(s => s.radius = 0.3f).gameObject.Add<BirdPoo>().gameObject);
+        Resource("Rock", () => Go("Rock").Add<PhotonView>().gameObject.Add<Rigidbody>().gameObject.Add<SphereCollider>(s => s.radius = 0.4f).gameObject.Add<RockController>().gameObject);
+        foreach (string fx in new[] { "SmallExplosion", "RockExplosion" }) Resource(fx, () => Go(fx).Add<PhotonView>().gameObject.Add<ParticleSystem>().gameObject);
+
+        Plant<Bush>(Box("Bush", tiles[1].transform, new Vector3(-3, 0.5f, -9), new Vector3(2, 1, 2), null, true));
+        GameObject tree = Box("Tree", tiles[3].transform, new Vector3(-9, 1, -2), new Vector3(1, 2, 1), "Tree");
+        tree.Add<Rigidbody>(r => r.isKinematic = true);
+        tree.Add<PhotonView>();
+        Plant<TreeController>(tree);
+        Piece("Trunk", tiles[8].transform, new Vector3(4, 0.05f, 10), new Vector3(2, 0.1f, 0.4f));
+        Piece("Leaf", tiles[8].transform, new Vector3(8, 0.05f, 4), new Vector3(0.6f, 0.1f, 2));
+
+        GameObject leverBox = Box("Lever", tiles[4].transform, new Vector3(0, 0.5f, 0), Vector3.one, "NonMovableObject");
+        leverBox.Add<Rigidbody>(r => r.isKinematic = true);
+        leverBox.Add<PhotonView>();
+        LeverController lever = leverBox.Add<LeverController>(l => l.activatedXRotation = 60);
+        lever.onActivated.AddListener(Go("CartSpawner", tiles[7].transform, new Vector3(2, 0.05f, 11)).Add<CartSpawner>().SpawnCart);
+        Transform tunnel = Go("Tunnel", tiles[7].transform, new Vector3(2, 0, 10)).transform;
+        tunnel.localScale = Vector3.one * 0.01f;
+        lever.onActivated.AddListener(Go("Door", tunnel, new Vector3(0, 200, 0)).Add<BoxCollider>(b => { b.size = new Vector3(200, 1000, 50); b.isTrigger = true; }).gameObject.Add<TunnelDoor>().Open);
+
+        if (name == "DesertMap")
+            Go("Bird", null, new Vector3(0, 12, -4)).Add<PhotonView>().gameObject.Add<BirdController>(b => { b.WinnerPosition = winner; b.birdAnimator = b.gameObject.Add<Animator>(); });
+        if (name == "WinterMap")
+        {
+            GameObject lamp = Go("Lamp", tiles[6].transform, new Vector3(-10, 3, 10));
+            Lamp l = lamp.Add<Lamp>(x =>
+            {
+                x.leftDeviation = -15; x.rightDeviation = 15;
+                x.lightOffMaterial = Material("LampOff"); x.lightOnMaterial = Material("LampOn");
+                x.lightSource = Go("Bulb", lamp.transform).Add<MeshRenderer>(r => r.sharedMaterial = x.lightOffMaterial).gameObject;
+                x.lightObject = Go("Light", lamp.transform).Add<Light>().gameObject.Inactive();
+            });
+            lever.onActivated.AddListener(l.LightOn);
+            lever.onReady.AddListener(l.LightOff);
+            Transform place = Go("SantaPlace", tiles[6].transform, new Vector3(-9, 0.5f, 7)).transform;
+            lever.onActivated.AddListener(Go("Santa", null, new Vector3(-40, 10, 40)).Add<SantaIncoming>(s => s.SantaPlace = place).SantaIsComing);
+        }
+        if (name == "BlockMap1")
+        {
+            Box("Mud", tiles[1].transform, new Vector3(2, 0.05f, -7), new Vector3(3, 0.1f, 3), null, true).Add<Mud>();
+            GameObject cannon = Box("RockCannon", tiles[0].transform, new Vector3(-10, 0.5f, -10), new Vector3(2, 1, 2), null, true);
+            cannon.Add<PhotonView>();
+            cannon.Add<RockCannon>(c => c.SpawnPoint = Go("RockSpawnPoint", cannon.transform, new Vector3(0, 1.5f, 0)));
+        }
+    }
+
+    static void Plant<T>(GameObject plant) where T : PlantController => plant.Add<T>(p =>
+    {
+        p.Leaves = new[] { Go("Leaves0", plant.transform, new Vector3(0.3f, 1, 0)), Go("Leaves1", plant.transform, new Vector3(-0.3f, 1, 0.2f)) };
+        p.shakeCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.2f, 0.25f), new Keyframe(1, 0));
+    });
+
+    /// <summary>A piece that bursts into particles of its own mesh when it meets a tile other than its own.</summary>
+    static void Piece(string name, Transform tile, Vector3 position, Vector3 size)
+    {
+        GameObject piece = Box(name, tile, position, size);
+        Go("Burst", piece.transform).Inactive().Add<ParticleSystem>(p => p.main.startLifetime = 1f).gameObject.Add<ParticleSystemRenderer>();
+        piece.Add<LeafController>();
+    }
+
+    /// <summary>The cart the lever sends: a body, four wheel colliders and the wheel models that fly off when it explodes
+    /// (and shatter into cubes where they land).</summary>
+    static GameObject Cart()
+    {
+        GameObject cart = Go("Cart", null, default, "Cart");
+        cart.Add<PhotonView>();
+        cart.Add<Rigidbody>(r => { r.mass = 200; r.drag = 4; r.constraints = RigidbodyConstraints.FreezeRotation; });
+        cart.Add<BoxCollider>(b => { b.center = new Vector3(0, 0.8f, 0); b.size = new Vector3(1.4f, 0.6f, 1.8f); });
+        GameObject body = Go("Body", cart.transform, new Vector3(0, 0.8f, 0)).Add<MeshRenderer>(r => r.sharedMaterial = Material("Cart")).gameObject;
+        var wheels = new WheelCollider[4];
+        var models = new Transform[4];
+        for (int i = 0; i < 4; i++)
+        {
+            var at = new Vector3(i % 2 == 0 ? -0.6f : 0.6f, 0.3f, i < 2 ? -0.6f : 0.6f);
+            wheels[i] = Go("WheelCollider" + i, cart.transform, at).Add<WheelCollider>(w => w.radius = 0.3f);
+            GameObject model = Box("Wheel" + i, cart.transform, at, new Vector3(0.2f, 0.6f, 0.6f));
+            model.GetComponent<BoxCollider>().enabled = false;
+            model.Add<Rigidbody>(r => { r.isKinematic = true; r.mass = 200; });
+            model.Add<CubeExplosion>(x => x.cubesInRow = 2);
+            models[i] = model.transform;
+        }
+        cart.Add<CartController>(c =>
+        {
+            c.wheelColliders = wheels; c.wheelModels = models; c.body = body; c.explosionForce = 1000;
+            c.explosionParticle = Go("Explosion", cart.transform).Add<ParticleSystem>();
+        });
+        return cart;
     }
 }

@@ -34,6 +34,13 @@ public class CollectibleSpawnPoint : PunBehaviour
         PunBehaviourSingleton<GameplayController>.Instance.gameStartEvent.AddListener(Initialize);
     }
 
+    private void OnDestroy()
+    {
+        // The event outlives the map, so a destroyed point leaves it before the next game start.
+        if (PunBehaviourSingleton<GameplayController>.Instance != null)
+            PunBehaviourSingleton<GameplayController>.Instance.gameStartEvent.RemoveListener(Initialize);
+    }
+
     public void Initialize()
     {
         if (PhotonNetwork.isMasterClient)

@@ -386,9 +386,9 @@ public class DialogCanvasController : Singleton<DialogCanvasController>
     // removes the shade behind the current dialog
     private void ShadeOff(PopupWindow activator)
     {
-        // Checked before removal, so the fade-out starts when one entry remains, whichever popup
-        // is passed in. The shade is deactivated only when the tween completes.
-        if (shadedObjects.Count == 1)
+        // The fade-out starts when the popup hiding is the last shaded one; an unshaded popup leaves
+        // the shade under the others. The shade is deactivated only when the tween completes.
+        if (shadedObjects.Count == 1 && shadedObjects[0] == activator)
         {
             Color c = shade.color;
             c.a = 0f;

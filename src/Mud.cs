@@ -3,13 +3,14 @@ using UnityEngine;
 public class Mud : MonoBehaviour
 {
     /// <summary>
-    /// Every collider that enters needs a PlayerManager, otherwise GetComponent returns null and
-    /// this throws.
+    /// Only players slide; other colliders (tiles, rocks, the cart) pass through the mud.
     /// </summary>
     void OnTriggerEnter(Collider other) {
-        other.GetComponent<PlayerManager>().StartSlide();
+        if (other.gameObject.tag == "Player")
+            other.GetComponent<PlayerManager>().StartSlide();
     }
     void OnTriggerExit(Collider other) {
-        other.GetComponent<PlayerManager>().EndSlide();
+        if (other.gameObject.tag == "Player")
+            other.GetComponent<PlayerManager>().EndSlide();
     }
 }

@@ -5,7 +5,8 @@
 // - "calculateMatchRewards" {position, humans}: position is the player's 0-based place among the match's humans; the player earns
 //   (humans - position) shares, a share being 50 experience and 10 gold ("GO"); experience fills levels by the title's level
 //   table ("Levels": experience needed at level 1, 2, ...; the last entry for every level beyond); read-only data gets
-//   PlayerLevel, CurrentLevelExperience, ExperienceNeededToLevelUp, ExperienceGainedLastMatch and LastMatchPosition.
+//   ExperienceGainedLastMatch, LastMatchPosition and, as they stood before this gain (the bar adds it on top), PlayerLevel,
+//   CurrentLevelExperience and ExperienceNeededToLevelUp.
 // - "purchaseCustomizableObject" {field, index}: charges the title data price field[index] in gold ("horns", "faces",
 //   "materials") and adds index to the read-only owned list (ownedHorns, ownedFaces, ownedMaterialSets); too little gold:
 //   InsufficientFunds; an item already owned: an error.
@@ -67,7 +68,7 @@ namespace PlayFab
             position = Math.Clamp(position, 0, humans - 1);
             int shares = humans - position;
             PlayFabTitle.AddCurrency(a, "GO", shares * ShareGold);
-            int level = Read(a, "PlayerLevel", 1), experience = Read(a, "CurrentLevelExperience", 0) + shares * ShareExperience;
+            int level = Read(a, "PlayerLevel", 1), experience = Read(a, "CurrentLevelExperience", 0) + Read(a, "ExperienceGainedLastMatch", 0);
             while (experience >= Needed(level)) experience -= Needed(level++);
             WriteLevel(a, level, experience, shares * ShareExperience);
             a.ReadOnlyData["LastMatchPosition"] = position.ToString();

@@ -242,7 +242,7 @@ namespace PlayFab
 
         internal static ModifyUserVirtualCurrencyResult AddUserVirtualCurrency(AddUserVirtualCurrencyRequest r)
         {
-            if (r.Amount <= 0) throw Fail(InvalidParams, "Amount must be positive");
+            if (r.Amount < 0) throw Fail(InvalidParams, "Amount must not be negative");
             AddCurrency(Me, r.VirtualCurrency, r.Amount);
             return new ModifyUserVirtualCurrencyResult { VirtualCurrency = r.VirtualCurrency, Balance = Me.Currency[r.VirtualCurrency] };
         }
