@@ -180,7 +180,14 @@ public static partial class Scenes
         ram.Add<CollisionHandler>();
         GameObject look = RamModel(ram.transform, "Look");
         ram.Add<ModelSwitcher>(s => SetModelPlaceholders(s, look.transform));
-        Go("ShowcaseCamera", ram.transform, new Vector3(0, 1, 3)).Add<Camera>(c => c.targetTexture = new RenderTexture(256, 256, 16) { name = "Showcase" });
+        Go("ShowcaseCamera", ram.transform, new Vector3(0, 1, 3)).Add<Camera>(c => c.targetTexture = new RenderTexture(256, 256, 16) { name = "Showcase" })
+            .gameObject.Add<ShowcaseCameraController>();
+        Go("Shockwave", ram.transform).Add<ShockwaveController>(w =>
+        {
+            w.holderRigidbody = ram.GetComponent<Rigidbody>();
+            w.widthHeightCurve = w.depthCurve = AnimationCurve.Linear(0, 0, 1, 1);
+            w.maxScale = new Vector3(2, 1, 1);
+        });
         if (bot)
         {
             ram.Add<BotManager>();

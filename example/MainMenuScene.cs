@@ -34,6 +34,8 @@ public static partial class Scenes
             agent.Add<MainMenuAgent>();
         }
 
+        GameObject dropper = Go("Dropper", null, new Vector3(0, 6, 4));
+        dropper.Add<CharacterSelect>(d => d.models.Add(Go("Bird", dropper.transform).Inactive()));
         Go("ChestSpawner").Add<ChestSpawner>(s => { s.chestPrefab = Prefab("Chest", Chest); s.defaultLocation = new Vector3(0, 3, -4); });
         Go("PlayfabItemMapper").Add<PlayfabItemMapper>(m =>
         {

@@ -1,5 +1,6 @@
 using EZCameraShake;
 using UnityEngine;
+using UnityEngine.AI;
 using static Build;
 
 public static partial class Scenes
@@ -59,6 +60,7 @@ public static partial class Scenes
         GameObject camera = Go("Main Camera", rig.transform, new Vector3(0, 0, -30), "MainCamera");
         camera.Add<Camera>(c => { c.orthographic = true; c.orthographicSize = 8; });
         camera.Add<CameraShaker>();
+        camera.Add<PostEffect>(e => { e.shader = Shader.Find("PostFX"); e.EdgeDetectionMaterial = Material("EdgeDetection"); });
         rig.Add<OrthoCamCenterController>(o => o.targets = new System.Collections.Generic.List<Transform>());
         Go("CubeExplosionPool").Add<CubeExplosionPool>(p => p.primitivesCount = 8);
         Go("DeathTrigger", null, new Vector3(0, -8, 0)).Add<BoxCollider>(b => { b.size = new Vector3(200, 2, 200); b.isTrigger = true; })
@@ -70,7 +72,14 @@ public static partial class Scenes
             Go("River", null, new Vector3(0, 0.5f, -10), "Water").Add<BoxCollider>(b => { b.size = new Vector3(24, 1, 2); b.isTrigger = true; });
             Go("WaterfallEscapeTransform", null, new Vector3(0, 0.5f, 4));
         }
-        if (name == "DesertMap") Go("ElevatorFloor", null, new Vector3(0, 0, -8));
+        if (name == "DesertMap")
+        {
+            Go("ElevatorFloor", null, new Vector3(0, 0, -8));
+            GameObject jump = Go("OffMeshLink", null, new Vector3(11, 0.5f, -8));
+            jump.Add<BoxCollider>(b => b.isTrigger = true);
+            jump.Add<OffMeshLink>(l => l.endTransform = Go("LowerLevel", null, new Vector3(16, -4, -8)).transform);
+            jump.Add<OffMeshLinkTrigger>();
+        }
     }
 
     /// <summary>The hazards and props. Every map: a bush, a tree, a fallen trunk and leaf lying across two tiles (they burst
@@ -116,6 +125,10 @@ public static partial class Scenes
             lever.onReady.AddListener(l.LightOff);
             Transform place = Go("SantaPlace", tiles[6].transform, new Vector3(-9, 0.5f, 7)).transform;
             lever.onActivated.AddListener(Go("Santa", null, new Vector3(-40, 10, 40)).Add<SantaIncoming>(s => s.SantaPlace = place).SantaIsComing);
+            GameObject log = Go("RotatingLog", tiles[2].transform, new Vector3(9, 0.5f, -9));
+            log.Add<Rigidbody>(r => r.constraints = RigidbodyConstraints.FreezePosition | RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ);
+            log.Add<Rotator>();
+            Box("LogPart", log.transform, default, new Vector3(4, 0.5f, 0.5f), "NonMovableObject").Add<rotatingLogPart>();
         }
         if (name == "BlockMap1")
         {
