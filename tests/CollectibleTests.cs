@@ -9,7 +9,7 @@ using State = GameplayController.GameState;
 /// <summary>Collectibles and power-ups (J18), the maps' hazards and props (J19).</summary>
 public class CollectibleTests : World
 {
-    const string Canvas = "Gameplay/GameplayCanvas/", Lobby = Canvas + "Lobby/", Hud = Canvas + "HUD/";
+    const string Hud = Canvas + "HUD/";
 
     static PlayerManager Ram => PlayerManager.LocalPlayerManagerInstance;
 
@@ -21,26 +21,14 @@ public class CollectibleTests : World
         {
             Engine.Reset();
             StartToMainMenu();
-            Type("Managers/DialogCanvas/NamePrompt/NameInput", "Rambo");
-            Click("Managers/DialogCanvas/NamePrompt/ConfirmButton");
-            Engine.RunSeconds(1);
-            Click("MainCanvas/PlayButton");
-            Random.InitState(seed);
-            Click("Managers/DialogCanvas/GameModePanel/" + mode + "Button");
-            Assert.True(Engine.RunUntil(() => Find(Lobby + "Slot0").activeSelf, 10));
+            EnterLobby(mode, seed);
         }
-    }
-
-    static void Ready()
-    {
-        Click(Lobby + "ReadyButton");
-        Assert.True(Engine.RunUntil(() => GameplayController.Instance.gameState == State.GameRunning, 15));
     }
 
     static void Play(string map = null, string mode = "Deathmatch")
     {
         LobbyOn(map, mode);
-        Ready();
+        ReadyAndPlay();
     }
 
     /// <summary>Puts a ram a few units before the point, running at it.</summary>
@@ -71,7 +59,7 @@ public class CollectibleTests : World
     {
         LobbyOn(null);
         foreach (var point in Object.FindObjectsOfType<CollectibleSpawnPoint>()) point.AvailableCollectibles = new List<string> { "Coin" };
-        Ready();
+        ReadyAndPlay();
         Assert.True(Engine.RunUntil(() => Collectible.Collectibles.Count > 0, 21));
         Collectible coin = Collectible.Collectibles[0];
         Assert.True(Engine.RunUntil(() => Ram.playerState == PlayerManager.PlayerState.isIdle, 3));
@@ -86,7 +74,7 @@ public class CollectibleTests : World
         Engine.RunSeconds(3);
         Assert.Empty(Object.FindObjectsOfType<Coin>());
         Assert.True(Engine.RunUntil(() => Find(Lobby + "ReadyButton")?.activeInHierarchy == true, 40));
-        Ready();
+        ReadyAndPlay();
         Assert.True(Engine.RunUntil(() => Collectible.Collectibles.Count > 0, 21));
         NoExceptions();
     }
@@ -217,7 +205,7 @@ public class CollectibleTests : World
     {
         LobbyOn(null);
         Click(Lobby + "AddBotButton");
-        Ready();
+        ReadyAndPlay();
         Transform leaf = Find("TerrainManager/Tile3/Tree/Leaves0").transform;
         Vector3 still = leaf.localPosition;
         RunAt(Ram, leaf.position, Vector3.forward, 3.5f);

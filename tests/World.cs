@@ -37,12 +37,13 @@ public abstract class World : IDisposable
     protected static GameplayController Game => GameplayController.Instance;
 
     /// <summary>From the main menu to the map's lobby: a name, Play, the game mode.</summary>
-    protected static void EnterLobby(string mode)
+    protected static void EnterLobby(string mode, int mapSeed = 0)
     {
         Type(Dialogs + "NamePrompt/NameInput", "Rambo");
         Click(Dialogs + "NamePrompt/ConfirmButton");
         Engine.RunSeconds(1);
         Click("MainCanvas/PlayButton");
+        UnityEngine.Random.InitState(mapSeed);
         Click(Dialogs + "GameModePanel/" + mode + "Button");
         Assert.True(Engine.RunUntil(() => Find(Lobby + "Slot0").activeSelf, 10));
     }

@@ -1,8 +1,5 @@
 // Stand-in for TextMeshPro (TMPro): TMP_Text with TextMeshProUGUI and TextMeshPro, TMP_InputField and TMP_FontAsset; they keep their text and draw nothing.
-using System;
 using UnityEngine;
-using UnityEngine.Events;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -23,66 +20,8 @@ namespace TMPro
 
     public class TextMeshPro : TMP_Text { }
 
-    /// <summary>A text field: setting text (cut to characterLimit, 0 for none) raises onValueChanged; ending the edit raises onEndEdit.</summary>
-    public class TMP_InputField : Selectable, IPointerClickHandler
+    public class TMP_InputField : InputFieldBase<TMP_Text>
     {
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-
-        [SerializeField] string m_Text = "";
-        public int characterLimit;
-        public TMP_Text textComponent;
-        public Graphic placeholder;
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
-        public SubmitEvent onEndEdit = new SubmitEvent();
-        [NonSerialized] bool focused;
-
-        public bool isFocused => focused;
-        public string text
-        {
-            get => m_Text;
-            set
-            {
-                string v = value ?? "";
-                if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
-                if (m_Text == v) return;
-                m_Text = v;
-                UpdateLabel();
-                onValueChanged.Invoke(v);
-            }
-        }
-
-        void UpdateLabel()
-        {
-            if (textComponent != null) textComponent.text = m_Text;
-            if (placeholder != null) placeholder.enabled = m_Text.Length == 0;
-        }
-
-        protected override void OnEnable() { base.OnEnable(); UpdateLabel(); }
-        protected override void OnDisable() { focused = false; base.OnDisable(); }
-
-        public void ActivateInputField()
-        {
-            if (focused || !IsActive() || !IsInteractable()) return;
-            focused = true;
-            if (EventSystem.current.currentSelectedGameObject != gameObject) EventSystem.current.SetSelectedGameObject(gameObject);
-        }
-
-        /// <summary>Ends the edit: the field loses focus and onEndEdit gets the text.</summary>
-        public void DeactivateInputField()
-        {
-            if (!focused) return;
-            focused = false;
-            onEndEdit.Invoke(m_Text);
-        }
-
-        public override void OnSelect(BaseEventData eventData) { base.OnSelect(eventData); ActivateInputField(); }
-        public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); base.OnDeselect(eventData); }
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button == PointerEventData.InputButton.Left) ActivateInputField();
-        }
-
-        internal override string Describe() => "[input \"" + m_Text + "\"" + Interactable + "]";
+        protected override void ShowText(string value) => textComponent.text = value;
     }
 }

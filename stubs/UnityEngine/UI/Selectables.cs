@@ -184,17 +184,16 @@ namespace UnityEngine.UI
         internal override string Describe() => "[slider " + Graphic.Format(value) + "]";
     }
 
-    public class InputField : Selectable, IPointerClickHandler
+    /// <summary>A text field (the UI's and TextMeshPro's): setting text (cut to characterLimit, 0 for none) raises
+    /// onValueChanged; ending the edit raises onEndEdit.</summary>
+    public abstract class InputFieldBase<TText> : Selectable, IPointerClickHandler where TText : Graphic
     {
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-
         [SerializeField] string m_Text = "";
         public int characterLimit;
-        public Text textComponent;
+        public TText textComponent;
         public Graphic placeholder;
-        public SubmitEvent onEndEdit = new SubmitEvent();
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
+        public UnityEvent<string> onEndEdit = new UnityEvent<string>();
+        public UnityEvent<string> onValueChanged = new UnityEvent<string>();
         [NonSerialized] bool focused;
 
         public bool isFocused => focused;
@@ -203,18 +202,20 @@ namespace UnityEngine.UI
             get => m_Text;
             set
             {
-                if (m_Text == value) return;
                 string v = (value ?? "").Replace("\0", "");
                 if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
+                if (m_Text == v) return;
                 m_Text = v;
                 UpdateLabel();
                 onValueChanged.Invoke(v);
             }
         }
 
+        protected abstract void ShowText(string value);
+
         void UpdateLabel()
         {
-            if (textComponent != null) textComponent.text = m_Text;
+            if (textComponent != null) ShowText(m_Text);
             if (placeholder != null) placeholder.enabled = m_Text.Length == 0;
         }
 
@@ -247,6 +248,11 @@ namespace UnityEngine.UI
         }
 
         internal override string Describe() => "[input \"" + m_Text + "\"" + Interactable + "]";
+    }
+
+    public class InputField : InputFieldBase<Text>
+    {
+        protected override void ShowText(string value) => textComponent.text = value;
     }
 
     [RequireComponent(typeof(RectTransform))]
