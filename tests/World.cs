@@ -19,6 +19,7 @@ public abstract class World : IDisposable
     protected World()
     {
         Engine.Reset();
+        UnityEngine.Random.InitState(1);
         if (!registered) { Scenes.Register(); registered = true; }
     }
 
