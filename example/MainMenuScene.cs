@@ -61,7 +61,7 @@ public static partial class Scenes
         names.trailerText = Label(names.transform, "Trailer");
         Button(names.transform, "ChangeNameButton", "Change name", names.EnableNameChangePrompt);
         Button(top.transform, "AccountButton", "Account",
-            () => Singleton<DialogCanvasController>.Instance.RequestAccountPanel(PF_PlayerData.FullPlayerName));
+            () => Singleton<DialogCanvasController>.Instance.RequestAccountPanel(PF_PlayerData.PlayerName));
         Button(top.transform, "HideUIButton", "Hide", menu.HideUI);
 
         ui.playButton = Button(c, "PlayButton", "Play", menu.PlayGame);

@@ -57,6 +57,7 @@ public class NameDisplay : MonoBehaviour
         {
             //get info again - update name display
             PF_PlayerData.GetAccountInfo();
+            Singleton<DialogCanvasController>.Instance.HideInfoDialog(0);
             if (onNamePositivelyValidated != null)
             {
                 onNamePositivelyValidated.Invoke();

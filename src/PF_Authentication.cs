@@ -60,6 +60,7 @@ public static class PF_Authentication
             string token = AccessToken.CurrentAccessToken.TokenString;
             if (linking)
             {
+                PF_Bridge.Watch(PlayFabAPIMethods.LinkFacebookId);
                 PlayFabClientAPI.LinkFacebookAccount(new LinkFacebookAccountRequest { AccessToken = token }, linked =>
                 {
                     PF_PlayerData.linkedWithFacebook = true;
@@ -72,6 +73,7 @@ public static class PF_Authentication
 
     public static void UnlinkFbAccount()
     {
+        PF_Bridge.Watch(PlayFabAPIMethods.UnlinkFacebookId);
         PlayFabClientAPI.UnlinkFacebookAccount(new UnlinkFacebookAccountRequest(), result =>
         {
             PF_PlayerData.linkedWithFacebook = false;
@@ -124,6 +126,7 @@ public static class PF_Authentication
     {
         WithGoogleAuthCode(null, code =>
         {
+            PF_Bridge.Watch(PlayFabAPIMethods.LinkGoogleId);
             PlayFabClientAPI.LinkGoogleAccount(new LinkGoogleAccountRequest { ServerAuthCode = code }, result =>
             {
                 PF_PlayerData.linkedWithGoogle = true;
@@ -134,6 +137,7 @@ public static class PF_Authentication
 
     public static void UnlinkGoogle()
     {
+        PF_Bridge.Watch(PlayFabAPIMethods.UnlinkGoogleId);
         PlayFabClientAPI.UnlinkGoogleAccount(new UnlinkGoogleAccountRequest(), result =>
         {
             PF_PlayerData.linkedWithGoogle = false;
@@ -149,6 +153,7 @@ public static class PF_Authentication
     {
         string id = PF_PlayerData.playFabID;
         string displayName = name + id.Substring(id.Length - PF_PlayerData.playerNameTrailerSize);
+        PF_Bridge.Watch(PlayFabAPIMethods.UpdateDisplayName);
         PlayFabClientAPI.UpdateUserTitleDisplayName(new UpdateUserTitleDisplayNameRequest { DisplayName = displayName }, result =>
         {
             PF_PlayerData.FullPlayerName = result.DisplayName;

@@ -20,6 +20,12 @@ public static class PF_Bridge
         if (OnPlayFabCallbackError != null) OnPlayFabCallbackError(details, method, style);
     }
 
+    /// <summary>Raises the loading prompt for a request about to be sent, so the dialog canvas watches it until its answer is reported as method.</summary>
+    public static void Watch(PlayFabAPIMethods method)
+    {
+        Singleton<DialogCanvasController>.Instance.RequestLoadingPrompt(method);
+    }
+
     /// <summary>An error callback for a PlayFab request that reports its failure as method.</summary>
     public static Action<PlayFabError> Error(PlayFabAPIMethods method, MessageDisplayStyle style = MessageDisplayStyle.error)
     {

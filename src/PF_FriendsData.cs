@@ -24,6 +24,7 @@ public static class PF_FriendsData
 
     public static void GetFriendsList()
     {
+        PF_Bridge.Watch(PlayFabAPIMethods.GetFriendList);
         PlayFabClientAPI.GetFriendsList(new GetFriendsListRequest(), result =>
         {
             FriendList = result.Friends;

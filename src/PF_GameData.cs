@@ -26,6 +26,7 @@ public static class PF_GameData
 
     public static void GetTitleData()
     {
+        PF_Bridge.Watch(PlayFabAPIMethods.GetTitleData_General);
         PlayFabClientAPI.GetTitleData(new GetTitleDataRequest(), result =>
         {
             titleData = result.Data;
@@ -42,6 +43,7 @@ public static class PF_GameData
 
     public static void GetCatalogItems()
     {
+        PF_Bridge.Watch(PlayFabAPIMethods.GetCatalogItems);
         PlayFabClientAPI.GetCatalogItems(new GetCatalogItemsRequest(), result =>
         {
             catalogItems = result.Catalog;
@@ -60,6 +62,7 @@ public static class PF_GameData
     /// <summary>A page of the leaderboard around the player, with the player's 0-based position in it.</summary>
     public static void GetLeaderboardAroundUser(string statisticName, UnityAction<List<PlayerLeaderboardEntry>, int> onLoaded)
     {
+        PF_Bridge.Watch(PlayFabAPIMethods.GetLeaderboard);
         PlayFabClientAPI.GetLeaderboardAroundPlayer(new GetLeaderboardAroundPlayerRequest { StatisticName = statisticName, MaxResultsCount = LeaderboardPageSize }, result =>
         {
             PlayerLeaderboardEntry own = result.Leaderboard.Find(e => e.PlayFabId == PF_PlayerData.playFabID);
@@ -73,6 +76,7 @@ public static class PF_GameData
     {
         int start = below ? edgeRank : Mathf.Max(0, edgeRank - 1 - LeaderboardPageSize);
         int count = below ? LeaderboardPageSize : edgeRank - 1 - start;
+        PF_Bridge.Watch(PlayFabAPIMethods.GetLeaderboard);
         PlayFabClientAPI.GetLeaderboard(new GetLeaderboardRequest { StatisticName = statisticName, StartPosition = start, MaxResultsCount = count }, result =>
         {
             onLoaded(result.Leaderboard);

@@ -47,6 +47,7 @@ public static class PF_PlayerData
 
     public static void GetAccountInfo()
     {
+        PF_Bridge.Watch(PlayFabAPIMethods.GetAccountInfo);
         PlayFabClientAPI.GetAccountInfo(new GetAccountInfoRequest(), result =>
         {
             UserAccountInfo info = result.AccountInfo;
@@ -60,6 +61,7 @@ public static class PF_PlayerData
 
     public static void GetUserStatistics()
     {
+        PF_Bridge.Watch(PlayFabAPIMethods.GetUserStatistics);
         PlayFabClientAPI.GetPlayerStatistics(new GetPlayerStatisticsRequest(), result =>
         {
             foreach (StatisticValue statistic in result.Statistics) playerStatistics[statistic.StatisticName] = statistic.Value;
@@ -71,6 +73,7 @@ public static class PF_PlayerData
     public static void UpdateUserStatistics(Dictionary<string, int> statistics)
     {
         var request = new UpdatePlayerStatisticsRequest { Statistics = statistics.Select(s => new StatisticUpdate { StatisticName = s.Key, Value = s.Value }).ToList() };
+        PF_Bridge.Watch(PlayFabAPIMethods.UpdateUserStatistics);
         PlayFabClientAPI.UpdatePlayerStatistics(request, result => PF_Bridge.RaiseCallbackSuccess("", PlayFabAPIMethods.UpdateUserStatistics),
             PF_Bridge.Error(PlayFabAPIMethods.UpdateUserStatistics));
     }
@@ -78,6 +81,7 @@ public static class PF_PlayerData
     /// <summary>Reads gold and items; withUserData also reads the saved look (user data) before reporting.</summary>
     public static void GetUserInventory(bool withUserData)
     {
+        PF_Bridge.Watch(PlayFabAPIMethods.GetUserInventory);
         PlayFabClientAPI.GetUserInventory(new GetUserInventoryRequest(), result =>
         {
             inventory = result.Inventory;
@@ -123,6 +127,7 @@ public static class PF_PlayerData
     /// <summary>Level, experience, owned parts and achievements; reported as GetUserData with details "readonly".</summary>
     public static void GetUserReadOnlyData()
     {
+        PF_Bridge.Watch(PlayFabAPIMethods.GetUserData);
         PlayFabClientAPI.GetUserReadOnlyData(new GetUserDataRequest(), result =>
         {
             playerDisplayData.PlayerLevel = ReadInt(result.Data, "PlayerLevel", 1);
@@ -141,6 +146,7 @@ public static class PF_PlayerData
     public static void GetUserLeaderboardPosition(string statisticName, int maxResults)
     {
         var request = new GetLeaderboardAroundPlayerRequest { StatisticName = statisticName, MaxResultsCount = maxResults };
+        PF_Bridge.Watch(PlayFabAPIMethods.GetLeaderboardAroundCharacter);
         PlayFabClientAPI.GetLeaderboardAroundPlayer(request, result =>
         {
             PlayerLeaderboardEntry own = result.Leaderboard.Find(e => e.PlayFabId == playFabID);
@@ -155,12 +161,14 @@ public static class PF_PlayerData
 
     public static void SetUserData(Dictionary<string, string> data)
     {
+        PF_Bridge.Watch(PlayFabAPIMethods.UpdateUserData);
         PlayFabClientAPI.UpdateUserData(new UpdateUserDataRequest { Data = data }, result => PF_Bridge.RaiseCallbackSuccess("", PlayFabAPIMethods.UpdateUserData),
             PF_Bridge.Error(PlayFabAPIMethods.UpdateUserData));
     }
 
     public static void AddCurrency(string currencyCode, int amount)
     {
+        PF_Bridge.Watch(PlayFabAPIMethods.AddUserVirtualCurrency);
         PlayFabClientAPI.AddUserVirtualCurrency(new AddUserVirtualCurrencyRequest { VirtualCurrency = currencyCode, Amount = amount }, result =>
         {
             virtualCurrency[currencyCode] = result.Balance;
@@ -183,6 +191,7 @@ public static class PF_PlayerData
     public static void PurchaseItem(string itemId)
     {
         var request = new PurchaseItemRequest { ItemId = itemId, VirtualCurrency = "GO", Price = PF_GameData.GetCatalogPrice(itemId) };
+        PF_Bridge.Watch(PlayFabAPIMethods.PurchaseItem);
         PlayFabClientAPI.PurchaseItem(request, result =>
         {
             virtualCurrency["GO"] -= request.Price;
@@ -208,6 +217,7 @@ public static class PF_PlayerData
     static void RunCloudScript(string functionName, object parameter, PlayFabAPIMethods method, System.Action<ExecuteCloudScriptResult> onResult)
     {
         var request = new ExecuteCloudScriptRequest { FunctionName = functionName, FunctionParameter = parameter, GeneratePlayStreamEvent = true };
+        PF_Bridge.Watch(method);
         PlayFabClientAPI.ExecuteCloudScript(request, result =>
         {
             if (onResult != null) onResult(result);

@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Loads the game's scenes by name. A request for the scene that is already loading is ignored.
+/// Loads the game's scenes by name behind the dialog canvas's transitional: the scene loads once it has faded in, and it
+/// fades out once the scene has loaded. A request for the scene that is already loading is ignored.
 /// </summary>
 public class SceneController : PunBehaviourSingleton<SceneController>
 {
@@ -31,6 +32,7 @@ public class SceneController : PunBehaviourSingleton<SceneController>
     private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
         loadingScene = null;
+        Singleton<DialogCanvasController>.Instance.HideTransitional(null);
     }
 
     public void RequestSceneChange(GameScenes scene)
@@ -40,7 +42,7 @@ public class SceneController : PunBehaviourSingleton<SceneController>
             return;
         }
         loadingScene = scene.ToString();
-        SceneManager.LoadScene(loadingScene);
+        Singleton<DialogCanvasController>.Instance.RequestTransitional(() => SceneManager.LoadScene(loadingScene));
     }
 
     /// <summary>
@@ -54,7 +56,7 @@ public class SceneController : PunBehaviourSingleton<SceneController>
             return;
         }
         loadingScene = maps[Random.Range(0, maps.Length)].ToString();
-        PhotonNetwork.LoadLevel(loadingScene);
+        Singleton<DialogCanvasController>.Instance.RequestTransitional(() => PhotonNetwork.LoadLevel(loadingScene));
     }
 
     public void ReloadCurrentScene()

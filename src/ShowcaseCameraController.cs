@@ -16,6 +16,7 @@ public class ShowcaseCameraController : MonoBehaviour
     {
         target = transform.parent;
         controlledCamera = GetComponent<Camera>();
+        SetTexture();
         SetStartingPosition();
     }
     public void SetTexture()

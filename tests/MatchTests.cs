@@ -14,9 +14,11 @@ public class MatchTests : World
     {
         SceneManager.LoadScene("Launcher");
         Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "SmallMainMenu_quavitia", 20));
+        Assert.True(Find(Dialogs + "Transitional").activeSelf);
         Click("MainCanvas/PlayButton");
         Assert.False(Find("Managers/DialogCanvas/GameModePanel").activeSelf);
         Engine.RunSeconds(2);
+        Assert.False(Find(Dialogs + "Transitional").activeSelf);
 
         EnterLobby("Deathmatch");
         Assert.Contains("Badge [sprite UnreadyBadge]\n    Name \"Rambo\"", Screen(Lobby + "Slot0"));
@@ -86,6 +88,7 @@ public class MatchTests : World
         EnterLobby("Deathmatch");
         Click(Lobby + "AddBotButton");
         Click(Lobby + "AddBotButton");
+        Assert.NotEqual(Get<RawImage>(Lobby + "Slot1/Border/Render").texture, Get<RawImage>(Lobby + "Slot2/Border/Render").texture);
         ReadyAndPlay();
         var bots = Game.gameModel.playersList.Where(p => p.isBot).ToList();
         bool dashed = false;

@@ -58,6 +58,9 @@ public class MenuTests : World
         Assert.Equal("Bobby", Get<TMP_Text>("MainCanvas/TopPanel/NameDisplay/Name").text);
         Assert.Equal("#" + PF_PlayerData.playFabID.Substring(12), Get<TMP_Text>("MainCanvas/TopPanel/NameDisplay/Trailer").text);
         Assert.False(Find(Dialogs + "NamePrompt").activeSelf);
+        Assert.False(Find(Dialogs + "InfoDialog").activeSelf);
+        Click("MainCanvas/TopPanel/AccountButton");
+        Assert.Contains("Name \"Bobby\"", Screen(Dialogs + "AccountPanel"));
     }
 
     [Fact]

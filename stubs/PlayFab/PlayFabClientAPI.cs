@@ -1,6 +1,6 @@
 // Stand-in for the PlayFab SDK's PlayFabClientAPI: each call reaches the in-process title (PlayFabTitle) on a later frame,
 // as a copy through JSON like a request on the wire, and its answer comes back to the callback the same way, a tenth of a
-// second later (as a round trip takes).
+// second later (as a round trip takes), or as many seconds as the environment variable PLAYFAB_LATENCY says.
 using System;
 using PlayFab.ClientModels;
 using PlayFab.Json;
@@ -10,7 +10,7 @@ namespace PlayFab
 {
     public static class PlayFabClientAPI
     {
-        const int LatencyFrames = 6;
+        static int LatencyFrames => (int)(60 * float.Parse(Environment.GetEnvironmentVariable("PLAYFAB_LATENCY") ?? "0.1", System.Globalization.CultureInfo.InvariantCulture));
 
         public static bool IsClientLoggedIn() => PlayFabTitle.session != null;
 

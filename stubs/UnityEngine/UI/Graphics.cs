@@ -103,7 +103,7 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         public Texture texture;
-        internal override string Describe() => texture != null ? "[texture " + texture.name + "]" : null;
+        internal override string Describe() => texture != null ? "[texture " + texture.name + " #" + texture.GetInstanceID() + "]" : null;
     }
 
     public class Text : MaskableGraphic
