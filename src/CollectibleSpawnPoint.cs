@@ -94,8 +94,9 @@ public class CollectibleSpawnPoint : PunBehaviour
 
         collectible.OnCollectibleCollected.AddListener(() =>
         {
-            // Collecting frees the point, and Release restarts Spawn on the master client.
-            photonView.RPC("Release", PhotonTargets.AllViaServer);
+            // Collecting frees the point, and Release restarts Spawn on the master client; a point
+            // gone with its tile has nothing left to free.
+            if (this != null) photonView.RPC("Release", PhotonTargets.AllViaServer);
         });
     }
 

@@ -17,6 +17,7 @@ public class ExperienceBarController : MonoBehaviour
     private UnityAction onSliderEndReachedCallback;
     private UnityAction onFinalDestinationReachedCallback;
     private float experienceToAdd;
+    private float experienceToLevelUp;
     private int addedLevels;
     private bool finalPosReached;
 
@@ -38,6 +39,7 @@ public class ExperienceBarController : MonoBehaviour
         experienceText.text = PF_PlayerData.playerDisplayData.PlayerLevel.ToString();
 
         this.experienceToAdd = experienceToAdd;
+        experienceToLevelUp = PF_PlayerData.playerDisplayData.ExperienceNeededToLevelUp - PF_PlayerData.playerDisplayData.CurrentLevelExperience;
         // The particle effect is chained onto the caller's callback. Callbacks accumulate with +=
         // until OnDisable clears them.
         this.onSliderEndReachedCallback += onSliderEndReachedCallback + showLevelUpParticleSystem;
@@ -57,9 +59,13 @@ public class ExperienceBarController : MonoBehaviour
                 float fillAmountStep = ratioFillPerSecond * Time.deltaTime;
                 // Converts the fill step back into experience, e.g. 0.1 per second with 1000
                 // needed spends 100 experience per second.
-                experienceToAdd -= fillAmountStep * PF_PlayerData.playerDisplayData.ExperienceNeededToLevelUp;
+                float experienceStep = fillAmountStep * PF_PlayerData.playerDisplayData.ExperienceNeededToLevelUp;
+                experienceToAdd -= experienceStep;
+                // The level ends when its experience is used up, not when the float steps of the
+                // fill add up to 1, so a gain that exactly completes the level still levels up.
+                experienceToLevelUp -= experienceStep;
 
-                if (displaySlider.fillAmount + fillAmountStep < 1)
+                if (experienceToLevelUp > 0)
                 {
                     displaySlider.fillAmount += fillAmountStep;
                 }
@@ -67,6 +73,7 @@ public class ExperienceBarController : MonoBehaviour
                 {
                     // Carries the overflow into the next level, e.g. 0.98 + 0.05 wraps to 0.03.
                     displaySlider.fillAmount = displaySlider.fillAmount + fillAmountStep - 1;
+                    experienceToLevelUp += PF_PlayerData.playerDisplayData.ExperienceNeededToLevelUp;
                     OnSliderEndReached();
                 }
             }

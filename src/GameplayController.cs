@@ -499,7 +499,7 @@ public class GameplayController : PunBehaviourSingleton<GameplayController> {
 
 			int playerViewID = removedPlayer.GetPhotonView().viewID;
 			if (gameModel.players.ContainsKey(playerViewID)) {
-				if (gameState == GameState.GameRunning && gameModel.players[playerViewID].playerState != PlayerManager.PlayerState.isDead) {
+				if (gameState == GameState.GameRunning && !isLeaving && gameModel.players[playerViewID].playerState != PlayerManager.PlayerState.isDead) {
 
 					if (gameModel.alivePlayers > 2) {
 						PlayerDied();
@@ -600,7 +600,7 @@ public class GameplayController : PunBehaviourSingleton<GameplayController> {
 			PF_PlayerData.GetUserStatistics();
             PF_PlayerData.GetUserReadOnlyData();
 		} else if (method == PlayFabAPIMethods.GetUserData && gameState == GameState.GameEnded) {
-			Singleton<GameplayCanvasController>.Instance.ShowExperienceBar(PF_PlayerData.playerDisplayData.ExperienceGainedLastMatch);
+			Singleton<GameplayCanvasController>.Instance.ShowExperienceBar(PF_PlayerData.playerDisplayData.ExperienceGainedLastMatch, () => PF_PlayerData.playerDisplayData.PlayerLevel++);
 
 			if (!isDeathmatch) {
 				triggerUpdateRanksEvent();

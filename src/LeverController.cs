@@ -59,7 +59,7 @@ public class LeverController : MonoBehaviour
     }
     // Lever comes back to the ready angle over ten seconds.
     void ChangePositionToReady() {
-        DOTween.To(() => currentXRotation, x => currentXRotation = x, readyRotation.x, 10f).SetEase(Ease.Linear).OnComplete(() => {
+        DOTween.To(() => currentXRotation, x => currentXRotation = x, readyRotation.x, 10f).SetEase(Ease.Linear).SetLink(gameObject).OnComplete(() => {
             SetReady();
         });
     }

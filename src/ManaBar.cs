@@ -17,6 +17,12 @@ public class ManaBar : MonoBehaviour
         Food.OnFoodCollected.AddListener(OnStaminaCollectedTween);
     }
 
+    void OnDestroy()
+    {
+        // The event is static, so a bar gone with its match leaves it.
+        Food.OnFoodCollected.RemoveListener(OnStaminaCollectedTween);
+    }
+
     void Update()
     {
         // The slider shows the ratio: 40 of 100 mana gives 0.4.

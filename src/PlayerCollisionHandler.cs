@@ -91,6 +91,10 @@ public class PlayerCollisionHandler : MonoBehaviour
             // Force applies only when this player sits within maxAngleOfCollision of the
             // opponent's facing; 90 means anywhere in front.
             float angle = Vector3.Angle((transform.position - collidingPlayer.transform.position), collidingPlayer.transform.forward);
+            if (angle < bulletTimeMaxCollisionAngle && !BulletTime.isRunning)
+            {
+                StartCoroutine(BulletTime.BulletTimeCR());
+            }
             if (angle < maxAngleOfCollision)
             {
                 bool collisionEnemyDashing = collidingPlayer.dashCommandReceiver.isDashing;

@@ -144,12 +144,14 @@ public class CollectibleTests : World
         DropAhead("Food");
         Engine.RunSeconds(0.5f);
         Assert.InRange(Ram.dashCommandReceiver.currentStamina, 70, 77);
-
-        PhotonNetwork.InstantiateSceneObject("Food", new Vector3(0, 0.5f, -10), Quaternion.identity, 0, null);
+        Engine.RunSeconds(1);
+        Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<Collectible>() != null, 21));
+        Collectible spawned = Object.FindObjectOfType<Collectible>();
+        foreach (var point in Object.FindObjectsOfType<CollectibleSpawnPoint>()) Object.Destroy(point.gameObject);
         Engine.RunSeconds(14);
-        Assert.Single(Object.FindObjectsOfType<Food>());
-        Engine.RunSeconds(2.5f);
-        Assert.Empty(Object.FindObjectsOfType<Food>());
+        Assert.True(spawned != null);
+        Assert.True(Engine.RunUntil(() => spawned == null, 10));
+        NoExceptions();
     }
 
     [Fact]
@@ -174,6 +176,16 @@ public class CollectibleTests : World
         Assert.Equal(Find("TerrainManager/Tile6/SantaPlace").transform.position, Find("Santa").transform.position);
         Engine.RunSeconds(5);
         Assert.Equal("LampOff", Find("TerrainManager/Tile6/Lamp/Bulb").GetComponent<MeshRenderer>().sharedMaterial.name);
+
+        Assert.True(Engine.RunUntil(() => Ram.playerState == PlayerManager.PlayerState.isIdle, 5));
+        RunAt(Ram, Vector3.zero, Vector3.forward, 3.5f);
+        Run("key Space 0.2");
+        Engine.RunSeconds(1.3f);
+        Assert.Equal(2, ((AchievementProperty<int>)hits.GetValue(PlayerAchievementListener.Instance)).value);
+        Run("key Escape");
+        Click(Dialogs + "ConfirmPrompt/YesButton");
+        Engine.RunSeconds(10);
+        Assert.Equal("SmallMainMenu_quavitia", SceneManager.GetActiveScene().name);
         NoExceptions();
     }
 

@@ -22,6 +22,7 @@ public class RoundTests : World
     public void RoundEndShowsScoresRewardsAndLoadsTheNextMap()
     {
         StartRound(true);
+        PF_PlayerData.CalculateMatchRewards(0, 1);
         Assert.True(Engine.RunUntil(() => Game.gameState == State.GameEnded, 60));
         Engine.RunSeconds(3);
         Assert.Equal(Find("TerrainManager/WinnerPosition").transform.position, Game.GetLastAlivePlayer().transform.position);
@@ -32,7 +33,8 @@ public class RoundTests : World
         Assert.Equal(PlayerManager.LocalPlayerManagerInstance.deaths, PF_PlayerData.playerStatistics["Deaths"]);
         Image fill = Get<Image>(Canvas + "ExperienceBar/Fill");
         Engine.RunSeconds(5);
-        Assert.Equal(0.5f, fill.fillAmount, 2);
+        Assert.Equal(0f, fill.fillAmount, 2);
+        Assert.Contains("Level \"2\"", Screen(Canvas + "ExperienceBar"));
         Assert.True(Engine.RunUntil(() => Find(Lobby + "Slot0").activeSelf, 5));
         Assert.False(fill.gameObject.activeInHierarchy);
         NoExceptions();
@@ -71,6 +73,7 @@ public class RoundTests : World
         Assert.False(Find("Gameplay").activeSelf);
         Assert.Contains("GoldText \"103\"", Screen("MainCanvas"));
         Assert.False(Find(Dialogs + "ErrorPrompt").activeSelf);
+        Assert.False(Find(Dialogs + "InfoDialog").activeSelf);
         NoExceptions();
     }
 
@@ -144,17 +147,18 @@ public class RoundTests : World
     {
         StartToMainMenu();
         var dialogs = DialogCanvasController.Instance;
-        dialogs.RequestLoadingPrompt(PlayFabAPIMethods.GetAccountInfo);
-        Assert.True(Find(Dialogs + "LoadingPrompt").activeSelf);
         PF_PlayerData.GetAccountInfo();
+        Assert.True(Find(Dialogs + "LoadingPrompt").activeSelf);
         Engine.RunSeconds(0.5f);
         Assert.False(Find(Dialogs + "LoadingPrompt").activeSelf);
 
-        dialogs.RequestLoadingPrompt(PlayFabAPIMethods.GetMatchRewards);
+        System.Environment.SetEnvironmentVariable("PLAYFAB_LATENCY", "12");
+        PF_PlayerData.GetUserStatistics();
+        System.Environment.SetEnvironmentVariable("PLAYFAB_LATENCY", null);
         Engine.RunSeconds(9.5f);
         Assert.False(Find(Dialogs + "ConfirmPrompt").activeSelf);
         Engine.RunSeconds(1.5f);
-        Assert.Contains("GetMatchRewards Timed out", Screen(Dialogs + "ErrorPrompt"));
+        Assert.Contains("GetUserStatistics Timed out", Screen(Dialogs + "ErrorPrompt"));
         Assert.Contains("\"Caution! Bravery Required!\"", Screen(Dialogs + "ConfirmPrompt"));
         Assert.False(dialogs.IsAnyAPIRequestOngoing());
         GameObject menu = Find("MainCanvas");
@@ -185,7 +189,11 @@ public class RoundTests : World
         Assert.True(animator.enabled && ragdoll.GetComponent<Rigidbody>().isKinematic);
         Assert.Equal(new Vector3(0, 0.5f, 0), ragdoll.transform.localPosition);
 
-        ragdoll.StartCoroutine(BulletTime.BulletTimeCR());
+        PlayerManager bot = Game.gameModel.playersList.First(p => p.isBot);
+        bot.transform.position = new Vector3(-3.5f, 0.5f, -4);
+        bot.transform.rotation = Quaternion.LookRotation(Vector3.left);
+        PlayerManager.LocalPlayerInstance.transform.position = new Vector3(-4.5f, 0.5f, -4);
+        Assert.True(Engine.RunUntil(() => BulletTime.isRunning, 0.5f));
         Assert.Equal(0.125f, Time.timeScale);
         Assert.True(Engine.RunUntil(() => !BulletTime.isRunning, 3));
         Assert.Equal(1f, Time.timeScale);

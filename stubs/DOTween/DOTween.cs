@@ -55,6 +55,8 @@ namespace DG.Tweening
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { if (t != null) t.unscaled = isIndependentUpdate; return t; }
         public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { if (t != null && !t.started) t.relative = isRelative; return t; }
         public static T SetTarget<T>(this T t, object target) where T : Tween { if (t != null) t.target = target; return t; }
+        /// <summary>Ties the tween's life to the object: it is killed once the object is destroyed.</summary>
+        public static T SetLink<T>(this T t, GameObject gameObject) where T : Tween { if (t != null) t.link = gameObject; return t; }
         /// <summary>Turns the tween around: the target jumps to the given end value now and tweens back to where it was.</summary>
         public static T From<T>(this T t) where T : Tweener { if (t != null && !t.started) t.MakeFrom(); return t; }
         public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onStart = action; return t; }

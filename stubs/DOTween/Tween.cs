@@ -24,6 +24,7 @@ namespace DG.Tweening
     {
         internal const float Eps = 1e-4f;
         public object target;
+        internal GameObject link;
         internal float duration, delay, delayElapsed, position;
         internal int loops = 1;
         internal LoopType loopType;
@@ -34,7 +35,7 @@ namespace DG.Tweening
         internal TweenCallback onStart, onUpdate, onComplete, onKill;
 
         internal float FullDuration => loops < 0 ? float.PositiveInfinity : duration * loops;
-        internal bool TargetGone => target is UnityEngine.Object o && o == null;
+        internal bool TargetGone => target is UnityEngine.Object o && o == null || link is object && link == null;
 
         protected abstract void Startup();
         protected abstract void Apply(int loop, float local);
