@@ -156,13 +156,13 @@ public class MenuTests : World
     [Fact]
     public void LeaderboardShowsRowsAroundThePlayerAndPages()
     {
-        for (int i = 0; i < 15; i++) OtherPlayer("p" + i, "Player" + i + "abcd", 100 - i);
         StartToMainMenu();
         Click("MainCanvas/LeaderboardButton");
         Engine.RunSeconds(1);
-        Assert.Equal("16", Get<TMP_Text>("MainCanvas/LeaderboardPanel/OwnRank").text);
+        Assert.Equal("23", Get<TMP_Text>("MainCanvas/LeaderboardPanel/OwnRank").text);
         Transform content = Find("MainCanvas/LeaderboardPanel/ScrollView/Content").transform;
         int rows = content.childCount;
+        Assert.Contains("Position \"22\"\n        Name \"Dolly\"\n        Trailer \"#8D86\"", Screen("MainCanvas/LeaderboardPanel"));
 
         Get<ScrollRect>("MainCanvas/LeaderboardPanel/ScrollView").verticalNormalizedPosition = 1f;
         Engine.RunSeconds(2);

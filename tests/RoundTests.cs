@@ -27,7 +27,7 @@ public class RoundTests : World
         Assert.Equal(Find("TerrainManager/WinnerPosition").transform.position, Game.GetLastAlivePlayer().transform.position);
         string end = Screen(Canvas + "EndRoundUI");
         Assert.Contains("RankPoints \"10\"", end);
-        Assert.Contains("RankChange \"0\"", end);
+        Assert.Contains("RankChange \"+6\"", end);
         Assert.Contains("Countdown \"8\"", end);
         Assert.Equal(PlayerManager.LocalPlayerManagerInstance.deaths, PF_PlayerData.playerStatistics["Deaths"]);
         Image fill = Get<Image>(Canvas + "ExperienceBar/Fill");

@@ -1,6 +1,7 @@
 // Stand-in for the game's PlayFab title on PlayFab's servers, inside this process (a stand-in hook, not an SDK type):
 // accounts, display names, user and read-only data, statistics and leaderboards, currency, inventory, catalog, title data,
-// friends, account links and Photon tokens. The title's data is read from title.json beside the stand-in assembly.
+// friends, account links and Photon tokens. The title's data is read from title.json beside the stand-in assembly; its other
+// players ("Players": id, display name, statistics) are made as accounts when the title starts.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,7 +16,7 @@ namespace PlayFab
 {
     public static class PlayFabTitle
     {
-        /// <summary>The title's data: catalog, title data, starting currency, items and read-only data, statistics, level table.</summary>
+        /// <summary>The title's data: catalog, title data, starting currency, items and read-only data, statistics, level table, other players.</summary>
         public static string TitleFile = Path.Combine(Path.GetDirectoryName(typeof(PlayFabTitle).Assembly.Location) ?? AppContext.BaseDirectory, "PlayFab", "title.json");
         /// <summary>While true every call fails as if PlayFab could not be reached.</summary>
         public static bool Unreachable;
@@ -38,10 +39,11 @@ namespace PlayFab
             public List<int> Levels;
             public Dictionary<string, JsonElement> TitleData;
             public List<CatalogItem> Catalog;
+            public List<Account> Players;
         }
 
         static Config config;
-        internal static Config Title => config ??= JsonWrapper.DeserializeObject<Config>(File.ReadAllText(TitleFile));
+        internal static Config Title => config ?? StartTitle();
         static readonly List<Account> accounts = new List<Account>();
         internal static Account session;
         static int itemCount;
@@ -78,6 +80,18 @@ namespace PlayFab
             }
             session = a;
             return new LoginResult { PlayFabId = a.PlayFabId, NewlyCreated = created };
+        }
+
+        static Config StartTitle()
+        {
+            config = JsonWrapper.DeserializeObject<Config>(File.ReadAllText(TitleFile));
+            foreach (Account p in config.Players)
+            {
+                Account a = NewAccount();
+                a.PlayFabId = p.PlayFabId; a.DisplayName = p.DisplayName;
+                foreach (var s in p.Statistics) a.Statistics[s.Key] = s.Value;
+            }
+            return config;
         }
 
         static Account NewAccount()
