@@ -179,5 +179,30 @@ public static partial class Scenes
             a.greaterThan = true;
             a.comparisonValue = 3;
         });
+        yield return Asset<BoolAchievement>("Champion", a =>
+        {
+            a.image = Sprite("Champion");
+            a.description = "Win a round.";
+            a.property = new AchievementProperty<bool> { name = "Won" };
+            a.conditionValue = true;
+        });
+        yield return Asset<IntIntAchievement>("Daredevil", a =>
+        {
+            a.image = Sprite("Daredevil");
+            a.description = "Ram a rival off, fall in yourself and pull the lever, all in one round.";
+            SetField(a, "conditions", new List<Condition>
+            {
+                new Condition { greaterThan = true, comparisonValue = 1 },
+                new Condition { greaterThan = true, comparisonValue = 1 },
+                new Condition { greaterThan = true, comparisonValue = 1 }
+            });
+        });
+        yield return Asset<DynamicIntAchievement>("CleanSweep", a =>
+        {
+            a.image = Sprite("CleanSweep");
+            a.description = "Ram off one rival for each opponent in a round.";
+            a.property = new AchievementProperty<int> { name = "Kills" };
+            a.greaterThan = true;
+        });
     }
 }

@@ -68,20 +68,27 @@ public class SocialTests : World
     }
 
     [Fact]
-    public void LeverHitsGrantTheAchievementOnce()
+    public void LeverHitsAndAWinGrantAchievementsTheMenuShows()
     {
         StartToMainMenu();
         EnterLobby("Deathmatch");
+        Click(Lobby + "AddBotButton");
         for (int i = 0; i < 4; i++) PlayerAchievementListener.Instance.photonView.RPC("IncrementLeverHitCount", PhotonTargets.All);
         Engine.RunSeconds(1);
         Assert.Contains("Name \"LeverMaster\"", Screen(Dialogs + "SmallAchievementView"));
         Assert.Equal(new[] { "LeverMaster" }, PF_PlayerData.ownedAchievements);
+        ReadyAndPlay();
+        Assert.True(Engine.RunUntil(() => Game.gameState == GameplayController.GameState.GameEnded, 70));
+        Engine.RunSeconds(1);
+        Assert.Contains("Name \"Champion\"", Screen(Dialogs + "SmallAchievementView"));
+        Assert.Equal(new[] { "LeverMaster", "Champion" }, PF_PlayerData.ownedAchievements);
 
         Run("key Escape");
         Click(Dialogs + "ConfirmPrompt/YesButton");
-        Assert.True(Engine.RunUntil(() => Find("MainCanvas/AchievementsPanel/LeverMaster") != null, 10));
+        Assert.True(Engine.RunUntil(() => Find("MainCanvas/AchievementsPanel/Champion") != null, 10));
         Engine.RunSeconds(1);
-        Click("MainCanvas/AchievementsPanel/LeverMaster");
-        Assert.Contains("Description \"Pull the lever 3 times in one round.\"", Screen(Dialogs + "AchievementView"));
+        Assert.Contains("LeverMaster [sprite LeverMaster] [button]\n  Champion [sprite Champion] [button]", Screen("MainCanvas/AchievementsPanel"));
+        Click("MainCanvas/AchievementsPanel/Champion");
+        Assert.Contains("Description \"Win a round.\"", Screen(Dialogs + "AchievementView"));
     }
 }
