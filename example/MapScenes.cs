@@ -7,7 +7,7 @@ public static partial class Scenes
 {
     /// <summary>A map: an island of tiles that TerrainManager flies in (and drops in Ram Royale), four spawn points, the camera
     /// rig, a rock and a crate, collectible points, the props and the death trigger below; BlockMap1 adds its river and escape
-    /// point, DesertMap its elevator floor.</summary>
+    /// point, DesertMap its lower level, with the off-mesh link down to it and the elevator floor's steps back up.</summary>
     static void Map(string name)
     {
         TerrainManager terrain = Go("TerrainManager").Add<PhotonView>().gameObject.Add<TerrainManager>(t =>
@@ -74,10 +74,13 @@ public static partial class Scenes
         }
         if (name == "DesertMap")
         {
-            Go("ElevatorFloor", null, new Vector3(0, 0, -8));
-            GameObject jump = Go("OffMeshLink", null, new Vector3(11, 0.5f, -8));
-            jump.Add<BoxCollider>(b => b.isTrigger = true);
-            jump.Add<OffMeshLink>(l => l.endTransform = Go("LowerLevel", null, new Vector3(16, -4, -8)).transform);
+            // The elevator floor's steps rise within the physics' step height, from the lower level to the island's edge.
+            Box("SM_en_desertIsland_part14", null, new Vector3(18, -5, -4), new Vector3(12, 1, 16), "Terrain").layer = LayerMask.NameToLayer("Terrain");
+            Transform lift = Go("ElevatorFloor", null, new Vector3(12, 0, -4)).transform;
+            for (int i = 0; i < 50; i++) Box("Step" + i, lift, new Vector3(0.04f + i * 0.08f, -2.25f - i * 0.045f, 0), new Vector3(0.08f, 4.5f - i * 0.09f, 16));
+            GameObject jump = Go("OffMeshLink", null, new Vector3(11, 0.5f, -4));
+            jump.Add<BoxCollider>(b => { b.isTrigger = true; b.size = new Vector3(1, 1, 16); });
+            jump.Add<OffMeshLink>(l => l.endTransform = Go("LowerLevel", null, new Vector3(16, -4, -4)).transform);
             jump.Add<OffMeshLinkTrigger>();
         }
     }
