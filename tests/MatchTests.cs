@@ -98,10 +98,11 @@ public class MatchTests : World
     }
 
     [Fact]
-    public void BotDashesOverGroundButNotOffTheEdge()
+    public void BotDashesOverGroundButNotOffTheEdgeAndChangesLevel()
     {
         StartToMainMenu();
-        EnterLobby("Deathmatch");
+        EnterLobby("Deathmatch", 1);
+        Assert.Equal("DesertMap", SceneManager.GetActiveScene().name);
         Click(Lobby + "AddBotButton");
         ReadyAndPlay();
         PlayerManager bot = Game.gameModel.playersList.First(p => p.isBot);
@@ -113,6 +114,17 @@ public class MatchTests : World
         bot.transform.rotation = Quaternion.LookRotation(Vector3.right);
         Engine.RunFrames(3);
         Assert.False(bot.dashCommandReceiver.isDashing);
+
+        // The player runs on the lower level: the bot jumps down to it, then climbs the elevator floor to follow it back up.
+        PlayerManager me = PlayerManager.LocalPlayerManagerInstance;
+        me.transform.position = new Vector3(22, -4, -11);
+        me.transform.rotation = Quaternion.LookRotation(me.movementVector = Vector3.forward);
+        bot.transform.position = new Vector3(6, 0.5f, -4);
+        Assert.True(Engine.RunUntil(() => bot.transform.position.y < -3.5f, 4));
+        me.transform.position = new Vector3(-4, 0.5f, -4);
+        Assert.True(Engine.RunUntil(() => bot.transform.position.y > 0.4f, 5));
+        Assert.Equal(0, bot.deaths);
+        NoExceptions();
     }
 
     [Fact]
