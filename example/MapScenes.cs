@@ -76,8 +76,8 @@ public static partial class Scenes
         {
             // The elevator floor's steps rise within the physics' step height, from the lower level to the island's edge.
             Box("SM_en_desertIsland_part14", null, new Vector3(18, -5, -4), new Vector3(12, 1, 16), "Terrain").layer = LayerMask.NameToLayer("Terrain");
-            Transform lift = Go("ElevatorFloor", null, new Vector3(12, 0, -4)).transform;
-            for (int i = 0; i < 50; i++) Box("Step" + i, lift, new Vector3(0.04f + i * 0.08f, -2.25f - i * 0.045f, 0), new Vector3(0.08f, 4.5f - i * 0.09f, 16));
+            GameObject lift = Go("ElevatorFloor", null, new Vector3(12, 0, -4));
+            for (int i = 0; i < 50; i++) lift.Add<BoxCollider>(b => { b.center = new Vector3(0.04f + i * 0.08f, -2.25f - i * 0.045f, 0); b.size = new Vector3(0.08f, 4.5f - i * 0.09f, 16); });
             GameObject jump = Go("OffMeshLink", null, new Vector3(11, 0.5f, -4));
             jump.Add<BoxCollider>(b => { b.isTrigger = true; b.size = new Vector3(1, 1, 16); });
             jump.Add<OffMeshLink>(l => l.endTransform = Go("LowerLevel", null, new Vector3(16, -4, -4)).transform);
