@@ -58,6 +58,12 @@ public abstract class Collectible : PunBehaviour
     {
     }
 
+    private void OnDestroy()
+    {
+        // A collectible destroyed at the game's end never runs CleanUp, so it leaves the list here.
+        Collectibles.Remove(this);
+    }
+
     private void PhotonDestroy()
     {
         // The scale-down plays on every client, but only the master client destroys the networked
@@ -113,12 +119,11 @@ public abstract class Collectible : PunBehaviour
 
     protected void Clean()
     {
-        // Buffered, so clients joining later also run CleanUp and drop this entry from the static
-        // list.
-        GetComponent<PhotonView>().RPC("CleanUp", PhotonTargets.AllBuffered);
-
         if (PhotonNetwork.isMasterClient)
         {
+            // Sent by the master client alone, so CleanUp runs once on each client. Buffered, so
+            // clients joining later also run CleanUp and drop this entry from the static list.
+            GetComponent<PhotonView>().RPC("CleanUp", PhotonTargets.AllBuffered);
             StopAllCoroutines();
             PhotonNetwork.Destroy(gameObject);
         }
@@ -190,6 +195,8 @@ public abstract class Collectible : PunBehaviour
 
     public void Kill()
     {
+        // A collectible already picked up runs its collected animation once only.
+        if (!CanBeCollected) return;
         // Blocks pickup during the collected animation.
         CanBeCollected = false;
         photonView.RPC("CollectibleCollected", PhotonTargets.AllViaServer);

@@ -46,8 +46,8 @@ public class CollectibleSpawnPoint : PunBehaviour
         if (PhotonNetwork.isMasterClient)
         {
             // Physics is enabled so the point falls until it touches terrain; the trigger then
-            // parents it there and removes the body.
-            GetComponent<Rigidbody>().isKinematic = false;
+            // parents it there and removes the body, so a point that has landed has none left.
+            if (GetComponent<Rigidbody>() != null) GetComponent<Rigidbody>().isKinematic = false;
             StartCoroutine(Spawn());
         }
     }
@@ -66,7 +66,10 @@ public class CollectibleSpawnPoint : PunBehaviour
             }
 
             yield return new WaitForSeconds(SpawnDelay);
-            if (!IsOccupied && playersInside.Count == 0)
+            // A player destroyed inside the trigger never exits it, so destroyed entries are dropped.
+            // The round may have ended during the wait.
+            playersInside.RemoveAll(player => player == null);
+            if (!IsOccupied && playersInside.Count == 0 && PunBehaviourSingleton<GameplayController>.Instance.gameState == GameplayController.GameState.GameRunning)
             {
                 SpawnRandomCollectible();
                 break;
@@ -86,18 +89,9 @@ public class CollectibleSpawnPoint : PunBehaviour
     {
         var choice = AvailableCollectibles[Random.Range(0, AvailableCollectibles.Count)];
         var go = SpawnObject(choice, transform.position, Quaternion.identity);
-        // Marked occupied on all clients so that a master switch does not spawn over an existing
-        // collectible.
-        photonView.RPC("Occupy", PhotonTargets.All);
-
-        var collectible = go.GetComponent<Collectible>();
-
-        collectible.OnCollectibleCollected.AddListener(() =>
-        {
-            // Collecting frees the point, and Release restarts Spawn on the master client; a point
-            // gone with its tile has nothing left to free.
-            if (this != null) photonView.RPC("Release", PhotonTargets.AllViaServer);
-        });
+        // Marked occupied on all clients, each of which listens for the collectible, so that a
+        // master switch neither spawns over an existing collectible nor loses its release.
+        photonView.RPC("Occupy", PhotonTargets.All, go.GetPhotonView().viewID);
     }
 
     /// <summary>
@@ -163,16 +157,26 @@ public class CollectibleSpawnPoint : PunBehaviour
         // value between the two.
         yield return new WaitForSeconds(Random.Range(4f, 2f * SpawnDelay));
 
-        SpawnRandomCollectible();
+        if (playersInside.Count == 0 && PunBehaviourSingleton<GameplayController>.Instance.gameState == GameplayController.GameState.GameRunning)
+            SpawnRandomCollectible();
         photonView.RPC("SetInitialized", PhotonTargets.AllViaServer);
     }
 
     #region RPC
 
     [PunRPC]
-    void Occupy()
+    void Occupy(int collectibleViewId)
     {
         IsOccupied = true;
+
+        var collectible = PhotonView.Find(collectibleViewId).GetComponent<Collectible>();
+
+        collectible.OnCollectibleCollected.AddListener(() =>
+        {
+            // Collecting frees the point, and Release restarts Spawn on the master client of the
+            // moment; a point gone with its tile has nothing left to free.
+            if (this != null && PhotonNetwork.isMasterClient) photonView.RPC("Release", PhotonTargets.AllViaServer);
+        });
     }
 
     [PunRPC]

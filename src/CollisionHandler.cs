@@ -72,9 +72,9 @@ public class CollisionHandler : MonoBehaviour
 
 	void HandleDestroyableObjectCollision(Collision collision)
 	{
-		// The local player's dash lock also counts as dashing, so a prop hit straight after a
+		// The player's own dash lock also counts as dashing, so a prop hit straight after a
 		// bounce still breaks.
-		if (dashCommandReceiver.isDashing || PlayerManager.LocalPlayerManagerInstance.isDashLocked)
+		if (dashCommandReceiver.isDashing || GetComponent<PlayerManager>().isDashLocked)
 		{
 			Instantiate(HitParticleSystem, collision.contacts[0].point, transform.rotation);
 			var dest = collision.gameObject.GetPhotonView();

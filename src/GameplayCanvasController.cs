@@ -44,9 +44,13 @@ public class GameplayCanvasController : Singleton<GameplayCanvasController>
         timer.SetActive(false);
 
         // Each collected coin adds one to the money panel.
-        Coin.onCoinCollected.AddListener(() => {
-            moneyPanel.IncrementByOne();
-        });
+        Coin.onCoinCollected.AddListener(moneyPanel.IncrementByOne);
+    }
+
+    private void OnDestroy()
+    {
+        // The event is static, so a canvas gone with its match leaves it.
+        Coin.onCoinCollected.RemoveListener(moneyPanel.IncrementByOne);
     }
 
     private void Update()

@@ -501,7 +501,7 @@ public class GameplayController : PunBehaviourSingleton<GameplayController> {
 			if (gameModel.players.ContainsKey(playerViewID)) {
 				if (gameState == GameState.GameRunning && !isLeaving && gameModel.players[playerViewID].playerState != PlayerManager.PlayerState.isDead) {
 
-					if (gameModel.alivePlayers > 2) {
+					if (gameModel.players.Count > 2) {
 						PlayerDied();
 					} else {
 						OnEveryoneLeft();
@@ -528,6 +528,8 @@ public class GameplayController : PunBehaviourSingleton<GameplayController> {
 	}
 
 	private void OnEveryoneLeft() {
+		// The room is left from here on, so a second departure check doesn't run this again.
+		isLeaving = true;
 		Singleton<DialogCanvasController>.Instance.RequestInfoDialog("Everyone left!", "You are alone, game will soon exit");
 		
 		if (PhotonNetwork.room != null) {

@@ -91,20 +91,22 @@ public class PlayerModelController : Photon.PunBehaviour
     {
         Debug.Log("changingToNext");
         // Only the master picks the index; the owner learns it through ChangeModelToIndexLocal.
+        gotResponseFromMaster = false;
         gameObject.GetPhotonView().RPC("ControlChangeModel", PhotonTargets.MasterClient, gameObject.GetPhotonView().viewID, false);
         StartCoroutine(HandleLackOfResponseFromMaster(false));
     }
 
     public void ChangeModelToPrevious()
     {
+        gotResponseFromMaster = false;
         gameObject.GetPhotonView().RPC("ControlChangeModel", PhotonTargets.MasterClient, gameObject.GetPhotonView().viewID, true);
         StartCoroutine(HandleLackOfResponseFromMaster(true));
     }
 
     IEnumerator HandleLackOfResponseFromMaster(bool wantPrevious)
     {
-        // The request is resent every 0.1 s until a reply sets gotResponseFromMaster. The flag is
-        // then cleared so the next request can be answered.
+        // The request is resent every 0.1 s until a reply sets gotResponseFromMaster. The flag
+        // stays set, so late replies to the resent requests are ignored until the next request.
         yield return new WaitForSeconds(0.1f);
         while (!gotResponseFromMaster)
         {
@@ -112,8 +114,6 @@ public class PlayerModelController : Photon.PunBehaviour
             this.gameObject.GetPhotonView().RPC("ControlChangeModel", PhotonTargets.MasterClient, gameObject.GetPhotonView().viewID, wantPrevious);
             yield return new WaitForSeconds(0.1f);
         }
-        Debug.Log("gotresponse = false");
-        gotResponseFromMaster = false;
     }
 
     [PunRPC]
@@ -125,12 +125,13 @@ public class PlayerModelController : Photon.PunBehaviour
             var index = GameplayController.Instance.gameModel.players[playerViewId].GetComponent<PlayerModelController>().currentMeshIndex;
 
             // The index always moves at least one step, and it skips every index any player holds,
-            // the requester's own included.
+            // the requester's own included; with every model taken it comes back to the requester's.
+            var startIndex = index;
             do
             {
                 index = wantPrevious ? GetPreviousModelIndex(index) : GetNextModelIndex(index);
             }
-            while (!CheckIfMeshIsAvailable(index));
+            while (!CheckIfMeshIsAvailable(index) && index != startIndex);
             Debug.Log(index);
             // The reply goes only to the requesting view's owner, who then broadcasts the change
             // to the others.
@@ -141,7 +142,7 @@ public class PlayerModelController : Photon.PunBehaviour
     [PunRPC]
     public void ChangeModelToIndexLocal(int index)
     {
-        // Retries can bring several replies, so only the first is applied until the retry loop
+        // Retries can bring several replies, so only the first is applied until the next request
         // clears the flag.
         if (!gotResponseFromMaster && IsValidMeshIndex(index))
         {

@@ -36,6 +36,13 @@ public abstract class PowerUp : Photon.PunBehaviour
         Initialize();
     }
 
+    private void OnDestroy()
+    {
+        // The event outlives a player who leaves before the game ends.
+        if (GameplayController.Instance != null)
+            GameplayController.Instance.gameEndedEvent.RemoveListener(Deactivate);
+    }
+
     protected void OnEnable()
     {
         // Re-enabling restarts the timer instead of starting a second one.

@@ -19,7 +19,14 @@ public class PowerUpManager : Photon.PunBehaviour
         this.GetComponent<PlayerManager>().OnPlayerDied.AddListener(Clear);
         InitializePowerUpsGUI();
         InitializePowerUpClearing();
-        GameplayController.Instance.gameEndedEvent.AddListener(() => { this.Deactivate(); });
+        GameplayController.Instance.gameEndedEvent.AddListener(Deactivate);
+    }
+
+    private void OnDestroy()
+    {
+        // The event outlives a player who leaves before the game ends.
+        if (GameplayController.Instance != null)
+            GameplayController.Instance.gameEndedEvent.RemoveListener(Deactivate);
     }
 
     private void InitializePowerUpsGUI()
@@ -44,8 +51,9 @@ public class PowerUpManager : Photon.PunBehaviour
     {
         foreach (var powerup in PowerUps.Values)
         {
-            // Any power-up that ends or is interrupted broadcasts a clear to all clients.
-            powerup.OnPowerUpInterrupted += () => { Clear(); };
+            // Any power-up that ends or is interrupted while still the active one broadcasts a
+            // clear to all clients; one switched off by this manager does not.
+            powerup.OnPowerUpInterrupted += () => { if (ActivePowerUp == powerup) Clear(); };
         }
     }
 
@@ -65,8 +73,10 @@ public class PowerUpManager : Photon.PunBehaviour
     {
         if (ActivePowerUp != null)
         {
-            ActivePowerUp.gameObject.SetActive(false);
+            // Cleared first, so the power-up's OnDisable sees it is no longer the active one.
+            PowerUp previous = ActivePowerUp;
             ActivePowerUp = null;
+            previous.gameObject.SetActive(false);
         }
     }
 

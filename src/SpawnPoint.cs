@@ -51,7 +51,9 @@ public class SpawnPoint : Photon.PunBehaviour
         { 
             for (int i = 0; i < PunBehaviourSingleton<GameplayController>.Instance.gameModel.playersList.Count; i++)
             {
-                if (GetComponent<Collider>().bounds.Contains(PunBehaviourSingleton<GameplayController>.Instance.gameModel.playersList[i].transform.position))
+                // Players already tracked through trigger callbacks are listed once.
+                if (GetComponent<Collider>().bounds.Contains(PunBehaviourSingleton<GameplayController>.Instance.gameModel.playersList[i].transform.position)
+                    && !playersInside.Contains(PunBehaviourSingleton<GameplayController>.Instance.gameModel.playersList[i].gameObject))
                 {
                     playersInside.Add(PunBehaviourSingleton<GameplayController>.Instance.gameModel.playersList[i].gameObject);
                 }

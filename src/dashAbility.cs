@@ -51,8 +51,8 @@ public class dashAbility : PunBehaviour
 	void PerformDash(Vector3 Destination)
     {
           // Progress from 0 at the start to 1 at the destination, assuming the distance from start
-          // equals Distance.
-          currentDistanceFactor = (Distance - Vector3.Distance(transform.position, Destination)) / Distance;
+          // equals Distance; a player farther away than that counts as at the start.
+          currentDistanceFactor = Mathf.Clamp01((Distance - Vector3.Distance(transform.position, Destination)) / Distance);
           // Sine easing peaks speed mid-dash; the 0.1 floor keeps it moving at the ends, where sin
           // is 0, so it always arrives.
           transform.position = Vector3.MoveTowards(transform.position, Destination, 0.1f + Mathf.Sin(currentDistanceFactor * Mathf.PI) * Speed * Time.deltaTime);

@@ -49,7 +49,7 @@ namespace BTAI {
 
     public override string ToString ()
     {
-      return "Action : " + fn.Method;
+      return "Action : " + (fn != null ? fn.Method : coroutineFactory.Method);
     }
 
   }
