@@ -56,7 +56,8 @@ public class ChestController : MonoBehaviour
 	{
 		Shake();
 		amountTapped++;
-		// Equality rather than >= means Open runs exactly once; later taps only shake the chest.
+		// Equality rather than >= means Open runs once; later taps only shake the chest, unless
+		// the unlock failed.
 		if (amountTapped == tapsToOpen)
 		{
 			Open();
@@ -138,6 +139,8 @@ public class ChestController : MonoBehaviour
 	private void OnUnlockError(PlayFabError error)
 	{
 		Debug.Log("Error");
+		// The next tap asks again.
+		amountTapped = tapsToOpen - 1;
 	}
 
 	private void Shake()

@@ -97,7 +97,7 @@ public class ChestItemController : MonoBehaviour
         var currentRotation = startingRotation;
         // Target (0, 360, 0) equals identity as a rotation, so the loop ends when the Euler angles
         // reach it.
-        while (transform.rotation != Quaternion.identity)
+        while (currentRotation != targetRotation)
         {
             var positionRatio = ((currentRotation - startingRotation).magnitude) / ((targetRotation - startingRotation).magnitude);
             currentRotation = Vector3.MoveTowards(currentRotation, targetRotation, Mathf.Lerp(startingSpeed, endSpeed, positionRatio));

@@ -32,6 +32,12 @@ public class ColorManager : MonoBehaviour
 		PF_Bridge.OnPlayfabCallbackSuccess += HandleTitleDataUpdate;
     }
 
+	private void OnDestroy()
+	{
+		// The event is static, so a manager gone with its scene leaves it.
+		PF_Bridge.OnPlayfabCallbackSuccess -= HandleTitleDataUpdate;
+	}
+
 	private void HandleTitleDataUpdate(string details, PlayFabAPIMethods method, MessageDisplayStyle displayStyle)
     {
         if (method == PlayFabAPIMethods.GetTitleData_General)

@@ -175,7 +175,8 @@ public class DialogCanvasController : Singleton<DialogCanvasController>
     public void RequestNamePrompt(
         UnityAction<string> onConfirmCallback, int maxLength, string startingText, UnityEvent closingEvent, bool withShade = true)
     {
-        // There is no already-open check here; each call adds another listener to closingEvent.
+        // There is no already-open check here; the prompt listens to closingEvent once however often
+        // it is raised.
         namePrompt.Show(onConfirmCallback, maxLength, startingText, closingEvent);
         if (withShade)
         {
@@ -372,6 +373,8 @@ public class DialogCanvasController : Singleton<DialogCanvasController>
         {
             if (shadedObjects.Count == 0)
             {
+                // A fade-out still running would deactivate the shade when it ends, so it stops.
+                DOTween.Kill(shade);
                 // Activate before tweening, or the fade-in would not be visible.
                 shade.gameObject.SetActive(true);
                 Color c = shade.color;
@@ -489,10 +492,11 @@ public class DialogCanvasController : Singleton<DialogCanvasController>
         //Once picked close it out if it exists.
         if (prompt != null)
         {
-            // One matching entry closes the spinner even if other requests are still pending. An
-            // unmatched method changes nothing.
+            // The spinner closes once no other request is pending. An unmatched method changes
+            // nothing.
             waitingOnRequests.Remove(prompt);
-            loadingPrompt.CloseLoadingPrompt();
+            if (waitingOnRequests.Count == 0)
+                loadingPrompt.CloseLoadingPrompt();
         }
     }
 

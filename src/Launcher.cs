@@ -96,8 +96,8 @@ public class Launcher : PunBehaviour
         // Tries once right away, then again at once at the top of the loop, then every 5 s.
         SigninWithDeviceID(true);
 
-        // The loop keeps running after a successful login until this object is destroyed.
-        while(true)
+        // The loop stops once the login has brought the Photon authentication.
+        while(!isConnecting)
         {
 
             SigninWithDeviceID(true);

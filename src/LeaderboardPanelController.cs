@@ -184,6 +184,11 @@ public class LeaderboardPanelController : PopupWindow
             ExecuteEvents.Execute(scrollRect.gameObject, pe, ExecuteEvents.beginDragHandler);
             Canvas.ForceUpdateCanvases();
         }
+        else if (toBottom)
+        {
+            // No rows below: the last one shown is the leaderboard's end, so it is asked no more.
+            lastPosition = leaderboardEntryPanels.Last.Value.position;
+        }
         // Coroutines cannot start on an inactive object, so the flag is cleared directly.
         if (gameObject.activeSelf)
         {

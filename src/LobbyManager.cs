@@ -188,12 +188,12 @@ public class LobbyManager : PunBehaviour
 
         int iCopy = index;
 
-        // The showcase is deactivated when this tween ends, 0.7 s after the call; exit values
-        // mirror ActivateShowcase's start values.
+        // The showcase is deactivated when this tween ends, 0.7 s after the call, unless a new
+        // player has taken the slot meanwhile; exit values mirror ActivateShowcase's start values.
         showcaseTexts[index].transform.parent.GetComponent<RectTransform>()
             .DOAnchorPosY(30, 0.6f).SetDelay(0.1f)
             .SetEase(EasingFunctionsHolder.Instance.reverseBlizzardEase)
-            .OnComplete(() => playerShowcases[iCopy].SetActive(false));
+            .OnComplete(() => { if (!showcaseToPlayerViewMap.ContainsKey(iCopy)) playerShowcases[iCopy].SetActive(false); });
 
         showcaseBorders[index].DOAnchorPosY(130, 0.6f).SetEase(EasingFunctionsHolder.Instance.reverseBlizzardEase);
         showcaseBorders[index].transform.GetChild(0).DOScale(Vector3.zero, 0.3f);

@@ -49,7 +49,7 @@ public class ModelSwitcher : MonoBehaviour
         if (MaterialData.IsInitialized)
             return;
 
-        string pathToMaterialData = @"MaterialSets\";
+        string pathToMaterialData = "MaterialSets/";
 
         int i = 0;
         while (true)
@@ -58,12 +58,12 @@ public class ModelSwitcher : MonoBehaviour
             {
                 // The loop has no upper bound. It stops only when a NullReferenceException comes
                 // out of these loads or AddData, and that catch also sets the initialized flag.
-                Material wool = Resources.Load<Material>(pathToMaterialData + i + @"\Wool");
-                Material legs = Resources.Load<Material>(pathToMaterialData + i + @"\Legs");
-                Material horns = Resources.Load<Material>(pathToMaterialData + i + @"\Horns");
-                Material body = Resources.Load<Material>(pathToMaterialData + i + @"\Body");
-                Material brew = Resources.Load<Material>(pathToMaterialData + i + @"\Eyebrows");
-                Material face = Resources.Load<Material>(pathToMaterialData + i + @"\Face");
+                Material wool = Resources.Load<Material>(pathToMaterialData + i + "/Wool");
+                Material legs = Resources.Load<Material>(pathToMaterialData + i + "/Legs");
+                Material horns = Resources.Load<Material>(pathToMaterialData + i + "/Horns");
+                Material body = Resources.Load<Material>(pathToMaterialData + i + "/Body");
+                Material brew = Resources.Load<Material>(pathToMaterialData + i + "/Eyebrows");
+                Material face = Resources.Load<Material>(pathToMaterialData + i + "/Face");
 
                 RamMaterialData.AddData(wool, legs, horns, body, brew, face, i);
             }

@@ -37,11 +37,9 @@ public class NamePromptController : PopupWindow
         // In TMP_InputField a limit of 0 means no limit.
         inputField.characterLimit = maxLength;
 
-        // close the dialog on prompt closing event
-        closingEvent.AddListener(() => 
-        {
-            Hide();
-        });
+        // close the dialog on prompt closing event, listening once however often it is shown
+        closingEvent.RemoveListener(Hide);
+        closingEvent.AddListener(Hide);
         this.onConfirmCallback = onConfirmCallback;
         gameObject.SetActive(true);
         base.Show();

@@ -30,11 +30,14 @@ public class NavigationButton : MonoBehaviour
 
     public void StartGrowing()
     {
+        // One size change runs at a time; a new one takes over from where the last stopped.
+        StopAllCoroutines();
         StartCoroutine(ChangeSize(preferredBigWidth));
     }
 
     public void StartShrinking()
     {
+        StopAllCoroutines();
         StartCoroutine(ChangeSize(preferredSmallWidth));
     }
 

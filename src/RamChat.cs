@@ -100,6 +100,8 @@ public class RamChat : MonoBehaviour, IChatClientListener, IPointerClickHandler
         // read for message layout.
         Initialize();
 
+        // A client still connecting from an earlier join is let go before its replacement.
+        if (RamChatClient != null) RamChatClient.Disconnect();
         RamChatClient = new ChatClient(this);
         RamChatClient.ChatRegion = "EU";
         RamChatClient.Connect(chatAppId, chatAppVersion, new AuthenticationValues(userID));
@@ -539,9 +541,10 @@ public class RamChat : MonoBehaviour, IChatClientListener, IPointerClickHandler
             yield return null;
         }
 
+        // Each load lists the friends afresh, without the names of an earlier load.
+        friends.Clear();
         foreach (FriendInfo friend in PF_FriendsData.FriendList)
         {
-            // Appends without clearing, so a second friend-list load adds duplicate names.
             friends.Add(friend.TitleDisplayName);
         }
         RamChatClient.AddFriends(friends.ToArray());

@@ -56,6 +56,9 @@ public class SideButton : MonoBehaviour, IPointerEnterHandler, IPointerExitHandl
     private void OnDisable() {
         isPressed = false;
         OnButtonReleased.Invoke();
+        // Disabling stops the fill coroutine, so the next StartFilling starts a fresh one.
+        isFilling = false;
+        currentScaleSpeed = 0.0f;
     }
 
     /// <summary>

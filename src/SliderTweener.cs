@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using DG.Tweening;
 
 public class SliderTweener : MonoBehaviour
 {
@@ -20,7 +21,7 @@ public class SliderTweener : MonoBehaviour
     /// </summary>
     public void TweenToValue(float value)
     {
-        DG.Tweening.DOTween.To(() => slider.value, x => slider.value = x, value, tweenDuration);
+        DG.Tweening.DOTween.To(() => slider.value, x => slider.value = x, value, tweenDuration).SetEase(ease);
     }
 
 }
