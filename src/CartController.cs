@@ -52,7 +52,6 @@ public class CartController : MonoBehaviour
         if (PhotonNetwork.isMasterClient && collision.gameObject.tag == "Player" && !exploded)
         {
             AddExplosionForces();
-            Singleton<AudioManager>.Instance.Play("ExplosionFX", 0.25f);
             gameObject.GetPhotonView().RPC("VisualizeExplosion", PhotonTargets.All, new object[0]);
         }
     }
@@ -81,6 +80,7 @@ public class CartController : MonoBehaviour
         // Runs on every client. Setting exploded stops the push and blocks further explosions.
         exploded = true;
         explosionParticle.Play();
+        Singleton<AudioManager>.Instance.Play("ExplosionFX", 0.25f);
         foreach (var wheel in wheelModels)
         {
             wheel.SetParent(null);
@@ -106,7 +106,8 @@ public class CartController : MonoBehaviour
     IEnumerator PhotonDestroyAfterTime(float time)
     {
         yield return new WaitForSeconds(time);
-        PhotonNetwork.Destroy(this.gameObject);
+        // The cart is a room object, so the master client removes it for everyone.
+        if (PhotonNetwork.isMasterClient) PhotonNetwork.Destroy(this.gameObject);
     }
 
     IEnumerator RemoveWheel(float delay, float duration)

@@ -32,7 +32,7 @@ public class CubeExplosion : MonoBehaviour
 
 	void Update()
 	{
-		if (Input.GetKeyDown(KeyCode.E))
+		if (Input.GetKeyDown(KeyCode.E) && !hasColided)
 		{
 			StartCoroutine(Explode());
 		}
@@ -60,9 +60,8 @@ public class CubeExplosion : MonoBehaviour
 				{
 					GameObject piece = CubeExplosionPool.Instance.GetPrimitive(cubeSize);
 					piece.transform.position = transform.position + new Vector3(cubeSize * x, cubeSize * y, cubeSize * z) - cubesPivot;
-					// sharedMaterial is shared by every pooled cube, so the last colour set
-					// applies to all of them.
-					piece.GetComponent<MeshRenderer>().sharedMaterial.color = pieceColor;
+					// Each piece takes the colour on its own material, not on the shared one.
+					piece.GetComponent<MeshRenderer>().material.color = pieceColor;
 					// One cube per frame spreads out the spawn cost; 125 cubes take 125 frames
 					// before the force is applied.
 					yield return null;

@@ -17,20 +17,21 @@ public class Lamp : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // Seeds the swing from the starting X angle so the first tween begins where the lamp
-        // already stands.
-        currentDeviation = transform.rotation.eulerAngles.x;
+        // Seeds the swing from the starting local X angle, signed, so the first tween begins where
+        // the lamp already stands.
+        currentDeviation = Mathf.DeltaAngle(0f, transform.localEulerAngles.x);
 
         DeviateRight();
     }
     void DeviateLeft() {
-        DOTween.To(() => currentDeviation, x => currentDeviation = x, leftDeviation, 2f).SetEase(Ease.InOutSine).OnComplete(() => { DeviateRight(); });
+        DOTween.To(() => currentDeviation, x => currentDeviation = x, leftDeviation, 2f).SetEase(Ease.InOutSine).SetLink(gameObject).OnComplete(() => { DeviateRight(); });
     }
     /// <summary>
-    /// The left and right tweens chain into each other forever, two seconds per half swing.
+    /// The left and right tweens chain into each other while the lamp lives, two seconds per half
+    /// swing.
     /// </summary>
     public void DeviateRight() {
-        DOTween.To(() => currentDeviation, x => currentDeviation = x, rightDeviation, 2f).SetEase(Ease.InOutSine).OnComplete(() => { DeviateLeft(); });
+        DOTween.To(() => currentDeviation, x => currentDeviation = x, rightDeviation, 2f).SetEase(Ease.InOutSine).SetLink(gameObject).OnComplete(() => { DeviateLeft(); });
         
     }
     

@@ -31,12 +31,12 @@ public class LeafController : MonoBehaviour
         }
     }
     IEnumerator Explode() {
+        // Set before the wait, so a terrain hit during it starts no second Explode.
+        hasCollided = true;
         // Objects named "Trunk" wait 1.5 seconds before bursting.
         if(gameObject.name == "Trunk") yield return new WaitForSeconds(1.5f);
 
         explosionParticleSystem.gameObject.SetActive(true);
-        // Set only after that wait, so a terrain hit during the wait starts another Explode.
-        hasCollided = true;
         explosionParticleSystem.Play();
         GetComponent<MeshRenderer>().enabled = false;
         // Waits one particle lifetime so the burst finishes before the object is removed.

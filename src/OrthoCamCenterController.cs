@@ -206,5 +206,7 @@ public class OrthoCamCenterController : MonoBehaviour
             var toRotation = Quaternion.LookRotation(point-transform.position, Vector3.up);
             transform.rotation = Quaternion.Slerp(fromRotation, toRotation, t/duration);
         }
+        // The steps stop short of the duration, so the last one faces the point fully.
+        transform.rotation = Quaternion.LookRotation(point-transform.position, Vector3.up);
     }
 }

@@ -187,7 +187,7 @@ public class RagdollController : MonoBehaviour
             ragdollRigidbody.isKinematic = false;
             ragdollRigidbody.interpolation = RigidbodyInterpolation.Interpolate;
 
-            ragdollRigidbody.AddForceAtPosition(transform.position + transform.forward * 0.5f, Vector3.up * 1000000, ForceMode.VelocityChange);
+            ragdollRigidbody.AddForceAtPosition(Vector3.up * 1000000, transform.position + transform.forward * 0.5f, ForceMode.VelocityChange);
         }
 
         // Requires a parent with a Rigidbody; the joint then ties the ragdoll to it.

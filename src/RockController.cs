@@ -39,9 +39,9 @@ public class RockController : MonoBehaviour
             highestY = transform.position.y;
         }
 
-        // The isFreefalling check stops a new move from starting each physics step, but only once
-        // Freefall has run.
-        if (transform.position.y > heightThreshold && !isFreefalling)
+        // The rock stays kinematic while it moves over the target, and isFreefalling is set once
+        // Freefall has run, so only one move starts.
+        if (transform.position.y > heightThreshold && !isFreefalling && !rigidbody.isKinematic)
         {
             MoveOverTarget(Freefall);
         }
@@ -103,9 +103,9 @@ public class RockController : MonoBehaviour
         sequence.Append(transform.DOMove(destination, 2.2f).SetEase(Ease.OutBack));
         // A random pause of 0 to 1.5 s spreads out when the rocks in a volley land.
         sequence.AppendInterval(UnityEngine.Random.Range(0f, 1.5f));
+        // Physics takes over again only once the move is done.
+        sequence.AppendCallback(() => rigidbody.isKinematic = false);
         sequence.AppendCallback(OnMovementCompleted);
-
-        rigidbody.isKinematic = false;
     }
 
     private void Freefall()

@@ -34,8 +34,8 @@ public static partial class Utils
     }
 
     /// <summary>
-    /// Each call creates an object and a new Material, and the object destroys itself after
-    /// duration seconds.
+    /// Each call creates an object and a new Material, and both are destroyed after duration
+    /// seconds.
     /// </summary>
     public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0.1f)
     {
@@ -49,6 +49,7 @@ public static partial class Utils
         lr.SetPosition(0, start);
         lr.SetPosition(1, end);
         GameObject.Destroy(myLine, duration);
+        GameObject.Destroy(lr.material, duration);
     }
 
 

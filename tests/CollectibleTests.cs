@@ -80,6 +80,47 @@ public class CollectibleTests : World
     }
 
     [Fact]
+    public void CoinAfterLeavingAndPlayingAgainCountsOnTheNewMoneyPanelOnly()
+    {
+        Play();
+        MoneyPanel first = GameplayCanvasController.Instance.moneyPanel;
+        Run("key Escape");
+        Click(Dialogs + "ConfirmPrompt/YesButton");
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "SmallMainMenu_quavitia", 5));
+        Engine.RunSeconds(1);
+        Click("MainCanvas/PlayButton");
+        Click(Dialogs + "GameModePanel/DeathmatchButton");
+        Assert.True(Engine.RunUntil(() => Find(Lobby + "Slot0")?.activeSelf == true, 10));
+        ReadyAndPlay();
+        Runway();
+        DropAhead("Coin");
+        Engine.RunSeconds(1);
+        Assert.Contains("Money \"1\"", Screen(Canvas + "MoneyPanel"));
+        Assert.Equal(0, first.moneyValue);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void SpawnPointSpawnsOnAfterAMasterSwitchAndAfterARamGoneFromInsideIt()
+    {
+        LobbyOn(null);
+        Click(Lobby + "AddBotButton");
+        Click(Lobby + "AddBotButton");
+        ReadyAndPlay();
+        var points = Object.FindObjectsOfType<CollectibleSpawnPoint>().OrderBy(p => p.transform.position.x).ToList();
+        Assert.True(Engine.RunUntil(() => points.All(p => p.GetComponent<Rigidbody>() == null), 3));
+        // A new master client restarts spawning on the points that have landed.
+        points[0].OnMasterClientSwitched(PhotonNetwork.player);
+
+        PlayerManager bot = GameplayController.Instance.gameModel.playersList.First(p => p.isBot);
+        bot.transform.position = new Vector3(points[1].transform.position.x, 0.5f, points[1].transform.position.z);
+        Engine.RunFrames(3);
+        PhotonNetwork.Destroy(bot.gameObject);
+        Assert.True(Engine.RunUntil(() => points[1].IsOccupied, 35));
+        NoExceptions();
+    }
+
+    [Fact]
     public void PowerUpTakesEffectWithItsTimerReplacesTheLastAndEnds()
     {
         Play();
@@ -171,7 +212,11 @@ public class CollectibleTests : World
         Engine.RunSeconds(0.5f);
         Assert.False(Find("Cart(Clone)/Body").activeSelf);
         Assert.True(Object.FindObjectsOfType<DestroyWithScaleChange>().Length >= 8);
-        Engine.RunSeconds(5);
+        Engine.RunSeconds(1);
+        // The wheels' bursts outgrow the pool of 8, and the pieces it adds are as small as the others.
+        Assert.True(Object.FindObjectsOfType<DestroyWithScaleChange>().Length > 8);
+        Assert.All(Object.FindObjectsOfType<DestroyWithScaleChange>(), piece => Assert.Equal(0.5f, piece.GetComponent<Rigidbody>().mass));
+        Engine.RunSeconds(4);
         Assert.Null(Find("Cart(Clone)"));
         Assert.Equal(Find("TerrainManager/Tile6/SantaPlace").transform.position, Find("Santa").transform.position);
         Engine.RunSeconds(5);
@@ -248,6 +293,14 @@ public class CollectibleTests : World
         RunAt(Ram, Find("TerrainManager/Tile0/RockCannon").transform.position, Vector3.back);
         Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<RockController>() != null, 1));
         RockController rock = null;
+        // Above its height a rock glides over its target as a kinematic body, once, then drops straight down.
+        Assert.True(Engine.RunUntil(() => (rock = Object.FindObjectsOfType<RockController>().FirstOrDefault(r => r.transform.position.y > r.heightThreshold)) != null, 3));
+        Engine.RunSeconds(1);
+        Assert.True(rock.GetComponent<Rigidbody>().isKinematic);
+        Assert.True(Engine.RunUntil(() => rock.GetComponent<Rigidbody>().velocity.y < -1, 5));
+        Vector3 over = rock.transform.position;
+        Engine.RunSeconds(0.1f);
+        Assert.Equal(new Vector2(over.x, over.z), new Vector2(rock.transform.position.x, rock.transform.position.z));
         Assert.True(Engine.RunUntil(() => (rock = Object.FindObjectsOfType<RockController>()
             .FirstOrDefault(r => r.transform.position.y < 2 && r.GetComponent<Rigidbody>().velocity.y < 0)) != null, 10));
         RunAt(Ram, rock.transform.position, Vector3.right, 1);

@@ -130,6 +130,15 @@ public class RoundTests : World
         Engine.RunSeconds(1);
         Assert.DoesNotContain("Shade", Screen(Dialogs));
         Assert.DoesNotContain("AchievementView", Screen(Dialogs));
+        // A shaded dialog that opens while the shade still fades out from the last one keeps it.
+        dialogs.RequestErrorPrompt("Oops", "Try again");
+        Engine.RunSeconds(1);
+        Click(Dialogs + "ErrorPrompt/CloseButton");
+        dialogs.RequestAchievementView("Lever Master", null, "Pull 10 levers", true);
+        Engine.RunSeconds(1);
+        Assert.True(Find(Dialogs + "Shade").activeSelf);
+        Click(Dialogs + "Shade");
+        Engine.RunSeconds(1);
 
         bool dark = false;
         dialogs.RequestTransitional(() => dark = true);
@@ -150,6 +159,16 @@ public class RoundTests : World
         PF_PlayerData.GetAccountInfo();
         Assert.True(Find(Dialogs + "LoadingPrompt").activeSelf);
         Engine.RunSeconds(0.5f);
+        Assert.False(Find(Dialogs + "LoadingPrompt").activeSelf);
+
+        // The spinner stays while one request is still out, whatever others come and go.
+        System.Environment.SetEnvironmentVariable("PLAYFAB_LATENCY", "1");
+        PF_PlayerData.GetUserStatistics();
+        System.Environment.SetEnvironmentVariable("PLAYFAB_LATENCY", null);
+        PF_PlayerData.GetAccountInfo();
+        Engine.RunSeconds(0.5f);
+        Assert.True(Find(Dialogs + "LoadingPrompt").activeSelf);
+        Engine.RunSeconds(1);
         Assert.False(Find(Dialogs + "LoadingPrompt").activeSelf);
 
         System.Environment.SetEnvironmentVariable("PLAYFAB_LATENCY", "12");
@@ -180,9 +199,11 @@ public class RoundTests : World
 
         var ragdoll = PlayerManager.LocalPlayerInstance.GetComponentInChildren<RagdollController>();
         Animator animator = ragdoll.GetComponent<Animator>();
+        Vector3 before = ragdoll.transform.position;
         Run("key P");
         Engine.RunSeconds(0.5f);
         Assert.False(animator.enabled);
+        Assert.True(ragdoll.transform.position.y > before.y + 1);
         Assert.NotEqual(0.5f, ragdoll.transform.localPosition.y, 2);
         Run("key P");
         Engine.RunSeconds(1.1f);
