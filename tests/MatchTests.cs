@@ -43,6 +43,26 @@ public class MatchTests : World
     }
 
     [Fact]
+    public void LobbySlotRetakenAtOnceStaysShownAndASpawnPointListsEachRamOnce()
+    {
+        StartToMainMenu();
+        EnterLobby("Deathmatch");
+        Click(Lobby + "AddBotButton");
+        PhotonNetwork.Destroy(Game.gameModel.playersList.First(p => p.isBot).gameObject);
+        Engine.RunSeconds(0.3f);
+        Click(Lobby + "AddBotButton");
+        Engine.RunSeconds(1);
+        Assert.True(Find(Lobby + "Slot1").activeSelf);
+
+        // A new master client seeds its spawn points from the rams' positions.
+        GameObject ram = PlayerManager.LocalPlayerInstance;
+        SpawnPoint point = Object.FindObjectsOfType<SpawnPoint>().First(p => p.playersInside.Contains(ram));
+        point.OnMasterClientSwitched(PhotonNetwork.player);
+        Assert.Single(point.playersInside, ram);
+        NoExceptions();
+    }
+
+    [Fact]
     public void FirstGameShowsTheTutorialUntilHidden()
     {
         StartToMainMenu();
@@ -79,6 +99,23 @@ public class MatchTests : World
         Assert.Equal(1, ram.deaths);
         Assert.True(Engine.RunUntil(() => GameObject.FindGameObjectsWithTag("TerrainTile").Length == 8, 10));
         NoExceptions();
+    }
+
+    [Fact]
+    public void DashFromBehindItsStartStillReachesItsEnd()
+    {
+        StartToMainMenu();
+        EnterLobby("RamRoyale");
+        ReadyAndPlay();
+        PlayerManager ram = PlayerManager.LocalPlayerManagerInstance;
+        ram.transform.position = new Vector3(-8, 0.5f, -4);
+        ram.transform.rotation = Quaternion.LookRotation(Vector3.right);
+        Run("key Space 0.3");
+        Assert.Equal(PlayerManager.PlayerState.isDashing, ram.playerState);
+        // Knocked back behind where the dash began, as a remote copy can lag behind it.
+        ram.transform.position = new Vector3(-11, 0.5f, -4);
+        Assert.True(Engine.RunUntil(() => ram.playerState == PlayerManager.PlayerState.isIdle, 3));
+        Assert.True(ram.transform.position.x > -8);
     }
 
     [Fact]

@@ -157,6 +157,23 @@ public class MenuTests : World
     }
 
     [Fact]
+    public void ChestWhoseUnlockFailsOpensOnTheNextTap()
+    {
+        StartToMainMenu();
+        Click("MainCanvas/RewardsPanel/OpenChestButton");
+        Engine.RunSeconds(2);
+        PlayFabTitle.Unreachable = true;
+        for (int i = 0; i < 4; i++) Click("Chest(Clone)");
+        Engine.RunSeconds(1);
+        PlayFabTitle.Unreachable = false;
+        Assert.Null(Find("GoldItem(Clone)"));
+        Click("Chest(Clone)");
+        Engine.RunSeconds(3);
+        Assert.NotNull(Find("GoldItem(Clone)"));
+        NoExceptions();
+    }
+
+    [Fact]
     public void LeaderboardShowsRowsAroundThePlayerAndPages()
     {
         StartToMainMenu();
