@@ -321,7 +321,7 @@ public class BotManager : MonoBehaviour
     {
         float startingWeightMultiplier = 1;
 
-        if (AreOnTheSameLevel(transform.position, target.position))
+        if (AreOnDifferentLevels(transform.position, target.position))
             startingWeightMultiplier *= 0.25f;
 
         return startingWeightMultiplier;
@@ -341,17 +341,17 @@ public class BotManager : MonoBehaviour
             switch (enemyPowerUp.GetType().ToString())
             {
                 case "BlindDebuff":
-                    startingWeightMultiplier *= (float)2;
+                    startingWeightMultiplier *= 2f;
                     break;
                 case "InvulnerablePowerUp":
                     // Invulnerable enemies score 0 and are chased only when nothing scores higher.
-                    startingWeightMultiplier *= (float)0;
+                    startingWeightMultiplier *= 0f;
                     break;
                 case "TrapDebuff":
-                    startingWeightMultiplier *= (float)2;
+                    startingWeightMultiplier *= 2f;
                     break;
                 case "InfiniteStaminaPowerUp":
-                    startingWeightMultiplier *= (float)0.5;
+                    startingWeightMultiplier *= 0.5f;
                     break;
             }
         }
@@ -388,7 +388,7 @@ public class BotManager : MonoBehaviour
             case "Food":
                 // Scales with missing stamina. At a ratio of 0.3 the multiplier is 0.7, and at
                 // full stamina it is 0.
-                startingWeightMultiplier *= 1f - (float)botDashReceiver.GetCurrentStaminaRatio();
+                startingWeightMultiplier *= 1f - botDashReceiver.GetCurrentStaminaRatio();
                 break;
             case "InfiniteStaminaCollectible":
                 startingWeightMultiplier *= 1.5f;
@@ -441,7 +441,7 @@ public class BotManager : MonoBehaviour
         return position.y > -2f;
     }
 
-    private bool AreOnTheSameLevel(Vector3 position1, Vector3 position2)
+    private bool AreOnDifferentLevels(Vector3 position1, Vector3 position2)
     {
         if (IsOnLowerLevel(position1) && IsOnHigherLevel(position2) || (IsOnHigherLevel(position1) && IsOnLowerLevel(position2)))
         { return true; }

@@ -109,7 +109,7 @@ public abstract class Collectible : PunBehaviour
     {
         if (stream.isWriting)
         {
-            stream.SendNext((bool)CanBeCollected);
+            stream.SendNext(CanBeCollected);
         }
         else
         {

@@ -570,7 +570,7 @@ public class GameplayController : PunBehaviourSingleton<GameplayController> {
 		}
 		winner.MoveToWinnerPosition(terrainManager.winnerTransform);
 
-		Singleton<GameplayCanvasController>.Instance.ShowEndRoundUI(GetBestPlayerName(), GetLocalPlayerPosition(), 10f, LoadRandomMap);
+		Singleton<GameplayCanvasController>.Instance.ShowEndRoundUI(GetBestPlayerName(), GetLocalPlayerPosition(), timeOnEndRound, LoadRandomMap);
 		Singleton<GameplayCanvasController>.Instance.HideControls();
 		Singleton<GameplayCanvasController>.Instance.HideTimer();
 

@@ -4,7 +4,7 @@ using UnityEngine.AI;
 using CommandPattern;
 
 /// <summary>
-/// Steers the bird along a NavMesh path by turning left or right; the path is recomputed at most
+/// Steers the ram along a NavMesh path by turning left or right; the path is recomputed at most
 /// once per pathCalculationPediod.
 /// </summary>
 public class MoveTo : MonoBehaviour
@@ -106,7 +106,7 @@ public class MoveTo : MonoBehaviour
 
     void Navigate(Vector3 target) //wskazuje w polu widzenia w ktora strone patrzy ptaszek
     {
-        // Positive when the target is left of forward. The 10 degree dead zone keeps the bird from
+        // Positive when the target is left of forward. The 10 degree dead zone keeps the ram from
         // twitching when it is roughly aligned.
         float angleY = Vector3.SignedAngle(target - transform.position, transform.forward, transform.up);
         if (angleY > 10f)

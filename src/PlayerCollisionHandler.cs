@@ -122,9 +122,9 @@ public class PlayerCollisionHandler : MonoBehaviour
     /// opponent passes on its own last contact as a ricochet.
     /// </summary>
     void ControlAdditionalParameters(PlayerManager collidingPlayer) {
-        var collidingPlayerLastContact = collidingPlayer.playerCollisionHandler;
+        var collidingPlayerCollisionHandler = collidingPlayer.playerCollisionHandler;
         if(collidingPlayer.isDashLocked) {
-            lastPlayerContact = collidingPlayerLastContact.lastPlayerContact;
+            lastPlayerContact = collidingPlayerCollisionHandler.lastPlayerContact;
             ricochetedContact = true;
         } else {
             lastPlayerContact = collidingPlayer;

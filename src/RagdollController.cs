@@ -135,26 +135,26 @@ public class RagdollController : MonoBehaviour
         if(transitioningToAnimation)
         {
             // Blend fraction from 0 to 1; with a 1 second time, 0.25 s after the start gives 0.25.
-            float pUp = (Time.time - enableAnimationStartTime) / 
+            float blendFraction = (Time.time - enableAnimationStartTime) / 
                         (ragdollToAnimationTransitionTime);
 
-            pUp = Mathf.Clamp01(pUp);
+            blendFraction = Mathf.Clamp01(blendFraction);
 
             ragdollRigidbodies[0].transform.localPosition = Vector3.Lerp(savedJointPositions[0], 
                 new Vector3(0, 0.5f, 0), 
-                pUp);
+                blendFraction);
 
             ragdollRigidbodies[0].transform.localRotation = Quaternion.Lerp(savedJointRotations[0],
                 Quaternion.identity,
-                pUp);
+                blendFraction);
 
             ragdollRigidbodies[1].transform.localPosition = Vector3.Lerp(savedJointPositions[1],
                 Vector3.zero,
-                pUp);
+                blendFraction);
 
             ragdollRigidbodies[1].transform.localRotation = Quaternion.Lerp(savedJointRotations[1],
                 Quaternion.Euler(90, 0, 0),
-                pUp);
+                blendFraction);
 
             // Bodies after the first two blend from the saved pose towards whatever the Animator
             // set this frame.
@@ -162,16 +162,16 @@ public class RagdollController : MonoBehaviour
             {
                 ragdollRigidbodies[i].transform.localPosition = Vector3.Lerp(savedJointPositions[i],
                     ragdollRigidbodies[i].transform.localPosition,
-                    pUp);
+                    blendFraction);
 
                 ragdollRigidbodies[i].transform.localRotation = Quaternion.Lerp(savedJointRotations[i],
                     ragdollRigidbodies[i].transform.localRotation,
-                    pUp);
+                    blendFraction);
             }
 
             // Clamp01 makes the fraction exactly 1 once the time has passed, so this ends the
             // blend.
-            if (pUp == 1)
+            if (blendFraction == 1)
                 transitioningToAnimation = false;
         }
     }

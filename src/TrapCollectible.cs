@@ -24,22 +24,22 @@ public class TrapCollectible : Collectible
 
     protected override Tweener CollectedAnimation()
     {
-        var startedDot = DOTween.Sequence();
+        var leftWingSequence = DOTween.Sequence();
 
         // The localRotation y and z here are quaternion components, not angles, so they come out
         // near zero and not as the current euler y and z.
-        startedDot.Append(LeftWing.transform.DOLocalRotate(new Vector3(-60, LeftWing.transform.localRotation.y, LeftWing.transform.localRotation.z), 2.0f)
+        leftWingSequence.Append(LeftWing.transform.DOLocalRotate(new Vector3(-60, LeftWing.transform.localRotation.y, LeftWing.transform.localRotation.z), 2.0f)
             .SetEase(Ease.OutElastic));
 
-        startedDot.Append(LeftWing.transform.DOLocalRotate(new Vector3(0, LeftWing.transform.localRotation.y, LeftWing.transform.localRotation.z), 1.5f)
+        leftWingSequence.Append(LeftWing.transform.DOLocalRotate(new Vector3(0, LeftWing.transform.localRotation.y, LeftWing.transform.localRotation.z), 1.5f)
             .SetEase(Ease.InElastic));
 
-        var startedDot2 = DOTween.Sequence();
+        var rightWingSequence = DOTween.Sequence();
 
-        startedDot2.Append(RightWing.transform.DOLocalRotate(new Vector3(60, RightWing.transform.localRotation.y, RightWing.transform.localRotation.z), 2.0f)
+        rightWingSequence.Append(RightWing.transform.DOLocalRotate(new Vector3(60, RightWing.transform.localRotation.y, RightWing.transform.localRotation.z), 2.0f)
             .SetEase(Ease.OutElastic));
 
-        startedDot2.Append(RightWing.transform.DOLocalRotate(new Vector3(0, RightWing.transform.localRotation.y, RightWing.transform.localRotation.z), 1.5f)
+        rightWingSequence.Append(RightWing.transform.DOLocalRotate(new Vector3(0, RightWing.transform.localRotation.y, RightWing.transform.localRotation.z), 1.5f)
             .SetEase(Ease.InElastic));
 
         // Only this 5 s scale tween goes back to the caller, so Clean waits on it; the wing
