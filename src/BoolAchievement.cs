@@ -13,12 +13,12 @@ public class BoolAchievement : Achievement {
     }
 
     /// <summary>
-    /// Set the property and subscribe to its OnPropertyUpdatedEvent; called when this achievement is added to list of achievements
+    /// Set the property and subscribe to its PropertyUpdatedEvent; called when this achievement is added to list of achievements
     /// </summary>
-    public void SetProperty(AchievementProperty<bool> nameChangeProperty)
+    public void SetProperty(AchievementProperty<bool> boolProperty)
     {
         // Until this runs, property is unset and CheckForCondition has nothing to read.
-        property = nameChangeProperty;
+        property = boolProperty;
         property.PropertyUpdatedEvent += CheckForCondition;
     }
 

@@ -267,7 +267,7 @@ public class DialogCanvasController : Singleton<DialogCanvasController>
 
 
     /// <summary>
-    /// Raises the achievement view with the specified spawn order number and text
+    /// Raises the achievement view with the specified achievement name, image and description
     /// </summary>
     public void RequestAchievementView(string orderName, Sprite image, string description, bool withShade)
     {

@@ -33,7 +33,7 @@ public class DynamicIntAchievement : Achievement {
     }
 
     /// <summary>
-    /// Set the property and subscribe to its OnPropertyUpdatedEvent; called when this achievement is added to list of achievements
+    /// Set the property and subscribe to its PropertyUpdatedEvent; called when this achievement is added to list of achievements
     /// </summary>
     public void SetProperty(AchievementProperty<int> property)
     {

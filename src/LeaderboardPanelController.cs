@@ -64,11 +64,11 @@ public class LeaderboardPanelController : PopupWindow
     /// sentRequest is set only when a handler is subscribed, so with no listener Update keeps
     /// checking every frame.
     /// </summary>
-    protected virtual void OnScrollbarEndReached(bool bottom, int lastPosition)
+    protected virtual void OnScrollbarEndReached(bool bottom, int startingPosition)
     {
         if (ReachedScrollerEnd != null)
         {
-            ReachedScrollerEnd(bottom, lastPosition);
+            ReachedScrollerEnd(bottom, startingPosition);
             sentRequest = true;
         }
     }

@@ -287,8 +287,7 @@ public class LobbyManager : PunBehaviour
     private void SwapButtonSprites()
     {
         var imageSprite = readyButton.image.sprite;
-        var spriteState = new SpriteState();
-        spriteState = readyButton.spriteState;
+        var spriteState = readyButton.spriteState;
         readyButton.image.sprite = spriteState.pressedSprite;
         spriteState.pressedSprite = imageSprite;
         readyButton.spriteState = spriteState;

@@ -34,8 +34,8 @@ public class MainMenu : PunBehaviour
         {
             /* Handle Get User Inventory  */
             InitializeRewardsPanel();
-            // Every inventory result sets up the rewards panel again, and each call adds one more
-            // opening callback.
+            // Every inventory result sets up the rewards panel again; the panel keeps only the
+            // latest opening callback.
             uiController.UpdateGoldDisplay();
         }
         if (method == PlayFabAPIMethods.PurchaseItem)

@@ -45,7 +45,7 @@ public class MainMenuAgent : MonoBehaviour
             return;
         }
 
-        // Exact position equality, so idle fires only when the agent sits exactly on its
+        // Vector3 == allows only a tiny tolerance, so idle fires only when the agent sits on its
         // destination.
         if (transform.position == agent.destination && IsRunning)
         {

@@ -116,11 +116,7 @@ public class ModelSwitcher : MonoBehaviour
 
     List<Object> GetDataObjects(string Path)
     {
-        List<Object> data = new List<Object>();
-
-        data = Resources.LoadAll(Path, typeof(GameObject)).ToList();
-        
-        return data;
+        return Resources.LoadAll(Path, typeof(GameObject)).ToList();
     }
 
     void SwitchModel(SkinnedMeshRenderer current, SkinnedMeshRenderer next)

@@ -113,8 +113,8 @@ public class RamChat : MonoBehaviour, IChatClientListener, IPointerClickHandler
         TextPanelHeight = TextPanel.GetComponent<RectTransform>().rect.height;
         TextPanelWidth = TextPanel.GetComponent<RectTransform>().rect.width;
 
-        // Runs on every JoinChat, so a reconnect adds another onEndEdit listener and the send then
-        // repeats once per join.
+        // Runs on every JoinChat, so a reconnect adds another onEndEdit listener; the extra ones
+        // find the field already emptied by the first, so a message is still sent once.
         MessageInputField.onEndEdit.AddListener((string a) =>
         {
             InputFieldEdited(MessageInputField);

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Orbits above its parent and looks down at it, so it must be placed as a child of the object it
+/// Sits above its parent and looks down at it, so it must be placed as a child of the object it
 /// shows.
 /// </summary>
 public class ShowcaseCameraController : MonoBehaviour
