@@ -18,7 +18,7 @@ public class CubeExplosion : MonoBehaviour
 	float cubesPivotDistance;
 	Vector3 cubesPivot;
 	Color pieceColor;
-	bool hasColided;
+	bool hasExploded;
 	bool hasCollided;
 	#endregion
 	// Use this for initialization
@@ -32,7 +32,7 @@ public class CubeExplosion : MonoBehaviour
 
 	void Update()
 	{
-		if (Input.GetKeyDown(KeyCode.E) && !hasColided)
+		if (Input.GetKeyDown(KeyCode.E) && !hasExploded)
 		{
 			StartCoroutine(Explode());
 		}
@@ -41,7 +41,7 @@ public class CubeExplosion : MonoBehaviour
 	void OnCollisionEnter(Collision collision)
 	{
 
-		if (collision.gameObject.tag == "TerrainTile" && !hasColided)
+		if (collision.gameObject.tag == "TerrainTile" && !hasExploded)
 		{
 			StartCoroutine(Explode());
 		}
@@ -51,7 +51,7 @@ public class CubeExplosion : MonoBehaviour
 	{
 		// Set at the start because Explode yields across many frames and a second terrain contact
 		// would otherwise start it again.
-		hasColided = true;
+		hasExploded = true;
 		for (int x = 0; x < cubesInRow; x++)
 		{
 			for (int y = 0; y < cubesInRow; y++)

@@ -39,8 +39,7 @@ public class Lamp : MonoBehaviour
     void Update()
     {
         // Y is forced to -90 every frame, which overrides any other Y or Z rotation.
-        Vector3 y = new Vector3(currentDeviation,-90,0);
-        transform.localEulerAngles = y;
+        transform.localEulerAngles = new Vector3(currentDeviation,-90,0);
     }
     public void LightOn() {
         lightObject.SetActive(true);

@@ -4,7 +4,7 @@ using UnityEngine.Events;
 using CommandPattern;
 
 /// <summary>
-/// The lever tilts on a dash hit, then returns to ready over ten seconds. onActivated fires at the
+/// The lever tilts on a dash hit, then returns to ready over timeToReady seconds. onActivated fires at the
 /// start of the tilt and onReady when it is back.
 /// </summary>
 public class LeverController : MonoBehaviour
@@ -57,9 +57,9 @@ public class LeverController : MonoBehaviour
     void HandleActivePositionEnter() {
         ChangePositionToReady();
     }
-    // Lever comes back to the ready angle over ten seconds.
+    // Lever comes back to the ready angle over timeToReady seconds.
     void ChangePositionToReady() {
-        DOTween.To(() => currentXRotation, x => currentXRotation = x, readyRotation.x, 10f).SetEase(Ease.Linear).SetLink(gameObject).OnComplete(() => {
+        DOTween.To(() => currentXRotation, x => currentXRotation = x, readyRotation.x, timeToReady).SetEase(Ease.Linear).SetLink(gameObject).OnComplete(() => {
             SetReady();
         });
     }

@@ -66,8 +66,7 @@ public abstract class PlantController : MonoBehaviour {
         return noisedCurve;
     }
     Vector3 GetDirection(Vector3 from, Vector3 to) {
-        var direction = (to - from).normalized;
-        return direction;
+        return (to - from).normalized;
     }
     Vector3[] GetRandomDisplacements(int quantity, float range) {
         var randomDisplacements = new Vector3[quantity];

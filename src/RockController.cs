@@ -64,15 +64,15 @@ public class RockController : MonoBehaviour
 
     void AddExplosionForces()
     {
-        Collider[] hitTiles = Physics.OverlapSphere(transform.position, explosionRadius);
+        Collider[] hitColliders = Physics.OverlapSphere(transform.position, explosionRadius);
 
         // A player can have several colliders inside the sphere; the list keeps each one to a
         // single push.
         List<PhotonView> alreadyHit = new List<PhotonView>();
-        foreach (Collider tile in hitTiles)
+        foreach (Collider hitCollider in hitColliders)
         {
-            PhotonView view = tile.GetComponent<PhotonView>();
-            if (tile.gameObject.tag == "Player" && view != null && !alreadyHit.Contains(view))
+            PhotonView view = hitCollider.GetComponent<PhotonView>();
+            if (hitCollider.gameObject.tag == "Player" && view != null && !alreadyHit.Contains(view))
             {
                 // Sends the force and the blast centre to all clients, so the push runs on each of
                 // them.

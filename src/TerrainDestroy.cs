@@ -18,8 +18,7 @@ public class TerrainDestroy : MonoBehaviour
     void Start()
     {
         // Farthest first, so index 0 is always the remaining tile farthest from centerPoint.
-        List<FracturedChunk> sortedTiles = TerrainTiles.OrderByDescending(o => Vector3.Distance(o.transform.position, centerPoint.position)).ToList();
-        TerrainTiles = sortedTiles;
+        TerrainTiles = TerrainTiles.OrderByDescending(o => Vector3.Distance(o.transform.position, centerPoint.position)).ToList();
     }
 
     IEnumerator DetachTile()
