@@ -62,12 +62,10 @@ public class CubeExplosionPool : MonoBehaviour
 				return primitivesPool[i];
 			}
 		}
-		// If the pool is exhausted it grows by a piece of the size asked for.
+		// If the pool is exhausted it grows by one inactive piece, the only free one, which the
+		// loop above then sizes and hands out.
 		primitivesPool.Add(CreatePiece());
-		primitivesPool[primitivesPool.Count - 1].transform.localScale = new Vector3(size, size, size);
-		primitivesPool[primitivesPool.Count - 1].GetComponent<Rigidbody>().mass = size;
-		primitivesPool[primitivesPool.Count - 1].SetActive(true);
-		return primitivesPool[primitivesPool.Count - 1];
+		return GetPrimitive(size);
 
 	}
 }
