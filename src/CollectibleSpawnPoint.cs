@@ -87,6 +87,8 @@ public class CollectibleSpawnPoint : PunBehaviour
 
     private void SpawnRandomCollectible()
     {
+        // A client that has left the room, while the map waits for the fade, has nowhere to spawn.
+        if (!PhotonNetwork.inRoom) return;
         var choice = AvailableCollectibles[Random.Range(0, AvailableCollectibles.Count)];
         var go = SpawnObject(choice, transform.position, Quaternion.identity);
         // Marked occupied on all clients, each of which listens for the collectible, so that a

@@ -78,6 +78,23 @@ public class RoundTests : World
     }
 
     [Fact]
+    public void LeavingAsASpawnPointsWaitEndsInTheFadeSpawnsNothing()
+    {
+        StartToMainMenu();
+        // Seed 3: the bot doesn't reach the ram by then, so no bullet time is left running when the room is left.
+        EnterLobby("Deathmatch", 3);
+        Click(Lobby + "AddBotButton");
+        // With a SpawnDelay of 2 each point's first wait is Random.Range(4, 4): it ends 4 s into the round, in the fade.
+        foreach (var point in Object.FindObjectsOfType<CollectibleSpawnPoint>()) point.SpawnDelay = 2;
+        ReadyAndPlay();
+        Engine.RunSeconds(3.8f);
+        Run("key Escape");
+        Click(Dialogs + "ConfirmPrompt/YesButton");
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "SmallMainMenu_quavitia", 5));
+        NoExceptions();
+    }
+
+    [Fact]
     public void BotGoneMidRoundLeavesTheLonePlayersRoom()
     {
         StartRound();
