@@ -2,6 +2,8 @@ using UnityEngine;
 
 public class BlindDebuff : PowerUp
 {
+    private OrthoCamCenterController cameraController;
+
     public override string GetName()
     {
         return "Blind";
@@ -14,20 +16,20 @@ public class BlindDebuff : PowerUp
         if (ownerPlayerController.photonView.isMine && !ownerPlayerController.isBot)
         {
             PowerUp.GuiMNGR.EnableBlindMask();
-            var cameraController = Camera.main.transform.parent.transform.GetComponent<OrthoCamCenterController>();
+            cameraController = Camera.main.transform.parent.transform.GetComponent<OrthoCamCenterController>();
             cameraController.CameraPowerUpAction += CenterCameraAtPlayerPos;
         }
     }
 
     protected override void OnPowerUpDisable()
     {
-        if (ownerPlayerController.photonView.isMine && !ownerPlayerController.isBot)
+        // Undoes what the enable did. A leave drops the player's ID before it destroys the ram, so
+        // isMine no longer tells, and a hook left behind keeps the camera snapping to a gone ram.
+        if (cameraController != null)
         {
             PowerUp.GuiMNGR.DisableBlindMask();
-            var cameraController = Camera.main.transform.parent.transform.GetComponent<OrthoCamCenterController>();
-            // The unsubscribe must match the subscription above, or the camera keeps snapping to
-            // the player after the debuff ends.
             cameraController.CameraPowerUpAction -= CenterCameraAtPlayerPos;
+            cameraController = null;
         }
     }
     private void CenterCameraAtPlayerPos()

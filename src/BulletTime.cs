@@ -37,6 +37,14 @@ public static class BulletTime
 			yield return new WaitForSeconds(exitTimeScaler / slowFactor);
 		}
 		// Snaps to exact defaults once the scale passes 0.99.
+		End();
+	}
+
+	/// <summary>
+	/// Puts the time scale and physics step back; also for a ram destroyed before its coroutine ends.
+	/// </summary>
+	public static void End()
+	{
 		Time.timeScale = 1;
 		Time.fixedDeltaTime = 0.02f;
 		isRunning = false;

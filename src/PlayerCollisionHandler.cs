@@ -30,6 +30,8 @@ public class PlayerCollisionHandler : MonoBehaviour
     public float samePlayerCollisionDelay=0.4f;
     public float lastPlayerContactPeriod=6;
     float timeSinceLastContact = Mathf.Infinity;
+    // The handler whose coroutine runs the current bullet time.
+    static PlayerCollisionHandler bulletTimeRunner;
     /// <summary>
     /// Setting this restarts the lastPlayerContactPeriod window, after which the contact is
     /// forgotten.
@@ -56,6 +58,12 @@ public class PlayerCollisionHandler : MonoBehaviour
 
         // Every player uses the local player's particle reference.
         hitParticleSystem = PlayerManager.LocalPlayerManagerInstance.HitParticleSystem;
+    }
+    void OnDestroy() {
+        // The coroutine stops with the ram, e.g. on a leave, before it puts the time scale back.
+        if(bulletTimeRunner == this && BulletTime.isRunning) {
+            BulletTime.End();
+        }
     }
     void OnTriggerEnter(Collider other) {
         // Only the owner reports, and never while in water. Both players may report the same
@@ -93,6 +101,7 @@ public class PlayerCollisionHandler : MonoBehaviour
             float angle = Vector3.Angle((transform.position - collidingPlayer.transform.position), collidingPlayer.transform.forward);
             if (angle < bulletTimeMaxCollisionAngle && !BulletTime.isRunning)
             {
+                bulletTimeRunner = this;
                 StartCoroutine(BulletTime.BulletTimeCR());
             }
             if (angle < maxAngleOfCollision)

@@ -78,6 +78,34 @@ public class RoundTests : World
     }
 
     [Fact]
+    public void LeavingDuringBulletTimeBringsTheMenuBackAtNormalSpeed()
+    {
+        StartRound();
+        PlayerManager bot = Game.gameModel.playersList.First(p => p.isBot);
+        bot.transform.position = new Vector3(-3.5f, 0.5f, -4);
+        bot.transform.rotation = Quaternion.LookRotation(Vector3.left);
+        PlayerManager.LocalPlayerInstance.transform.position = new Vector3(-4.5f, 0.5f, -4);
+        Assert.True(Engine.RunUntil(() => BulletTime.isRunning, 0.5f));
+        Run("key Escape");
+        Click(Dialogs + "ConfirmPrompt/YesButton");
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "SmallMainMenu_quavitia", 20));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(BulletTime.isRunning);
+    }
+
+    [Fact]
+    public void LeavingWhileBlindedLeavesNoCameraHookBehind()
+    {
+        StartRound();
+        PlayerManager.LocalPlayerManagerInstance.powerUpManager.Activate("Blind");
+        Engine.RunSeconds(0.5f);
+        Run("key Escape");
+        Click(Dialogs + "ConfirmPrompt/YesButton");
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "SmallMainMenu_quavitia", 5));
+        NoExceptions();
+    }
+
+    [Fact]
     public void LeavingAsASpawnPointsWaitEndsInTheFadeSpawnsNothing()
     {
         StartToMainMenu();
