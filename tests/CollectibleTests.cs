@@ -84,9 +84,7 @@ public class CollectibleTests : World
     {
         Play();
         MoneyPanel first = GameplayCanvasController.Instance.moneyPanel;
-        Run("key Escape");
-        Click(Dialogs + "ConfirmPrompt/YesButton");
-        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "SmallMainMenu_quavitia", 5));
+        LeaveToMainMenu();
         Engine.RunSeconds(1);
         Click("MainCanvas/PlayButton");
         Click(Dialogs + "GameModePanel/DeathmatchButton");

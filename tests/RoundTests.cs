@@ -18,6 +18,16 @@ public class RoundTests : World
         ReadyAndPlay();
     }
 
+    /// <summary>Sets the bot head-on against the ram and waits for the hit's bullet time.</summary>
+    static void HeadOnHitWithTheBot()
+    {
+        PlayerManager bot = Game.gameModel.playersList.First(p => p.isBot);
+        bot.transform.position = new Vector3(-3.5f, 0.5f, -4);
+        bot.transform.rotation = Quaternion.LookRotation(Vector3.left);
+        PlayerManager.LocalPlayerInstance.transform.position = new Vector3(-4.5f, 0.5f, -4);
+        Assert.True(Engine.RunUntil(() => BulletTime.isRunning, 0.5f));
+    }
+
     [Fact]
     public void RoundEndShowsScoresRewardsAndLoadsTheNextMap()
     {
@@ -65,9 +75,7 @@ public class RoundTests : World
         Assert.False(Find(Dialogs + "ConfirmPrompt").activeSelf);
 
         Coin.notSynchronizedAmount = 3;
-        Run("key Escape");
-        Click(Dialogs + "ConfirmPrompt/YesButton");
-        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "SmallMainMenu_quavitia", 5));
+        LeaveToMainMenu();
         Engine.RunSeconds(1);
         Assert.False(PhotonNetwork.inRoom);
         Assert.False(Find("Gameplay").activeSelf);
@@ -81,14 +89,8 @@ public class RoundTests : World
     public void LeavingDuringBulletTimeBringsTheMenuBackAtNormalSpeed()
     {
         StartRound();
-        PlayerManager bot = Game.gameModel.playersList.First(p => p.isBot);
-        bot.transform.position = new Vector3(-3.5f, 0.5f, -4);
-        bot.transform.rotation = Quaternion.LookRotation(Vector3.left);
-        PlayerManager.LocalPlayerInstance.transform.position = new Vector3(-4.5f, 0.5f, -4);
-        Assert.True(Engine.RunUntil(() => BulletTime.isRunning, 0.5f));
-        Run("key Escape");
-        Click(Dialogs + "ConfirmPrompt/YesButton");
-        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "SmallMainMenu_quavitia", 20));
+        HeadOnHitWithTheBot();
+        LeaveToMainMenu(20);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(BulletTime.isRunning);
     }
@@ -99,9 +101,7 @@ public class RoundTests : World
         StartRound();
         PlayerManager.LocalPlayerManagerInstance.powerUpManager.Activate("Blind");
         Engine.RunSeconds(0.5f);
-        Run("key Escape");
-        Click(Dialogs + "ConfirmPrompt/YesButton");
-        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "SmallMainMenu_quavitia", 5));
+        LeaveToMainMenu();
         NoExceptions();
     }
 
@@ -116,9 +116,7 @@ public class RoundTests : World
         foreach (var point in Object.FindObjectsOfType<CollectibleSpawnPoint>()) point.SpawnDelay = 2;
         ReadyAndPlay();
         Engine.RunSeconds(3.8f);
-        Run("key Escape");
-        Click(Dialogs + "ConfirmPrompt/YesButton");
-        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "SmallMainMenu_quavitia", 5));
+        LeaveToMainMenu();
         NoExceptions();
     }
 
@@ -255,11 +253,7 @@ public class RoundTests : World
         Assert.True(animator.enabled && ragdoll.GetComponent<Rigidbody>().isKinematic);
         Assert.Equal(new Vector3(0, 0.5f, 0), ragdoll.transform.localPosition);
 
-        PlayerManager bot = Game.gameModel.playersList.First(p => p.isBot);
-        bot.transform.position = new Vector3(-3.5f, 0.5f, -4);
-        bot.transform.rotation = Quaternion.LookRotation(Vector3.left);
-        PlayerManager.LocalPlayerInstance.transform.position = new Vector3(-4.5f, 0.5f, -4);
-        Assert.True(Engine.RunUntil(() => BulletTime.isRunning, 0.5f));
+        HeadOnHitWithTheBot();
         Assert.Equal(0.125f, Time.timeScale);
         Assert.True(Engine.RunUntil(() => !BulletTime.isRunning, 3));
         Assert.Equal(1f, Time.timeScale);

@@ -55,6 +55,14 @@ public abstract class World : IDisposable
         Assert.True(Engine.RunUntil(() => Game.gameState == GameplayController.GameState.GameRunning, 15));
     }
 
+    /// <summary>Escape, Yes, and the main menu within the given seconds of game time.</summary>
+    protected static void LeaveToMainMenu(float seconds = 5)
+    {
+        Run("key Escape");
+        Click(Dialogs + "ConfirmPrompt/YesButton");
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "SmallMainMenu_quavitia", seconds));
+    }
+
     protected static void Click(string path) => Run("click " + path);
     protected static void Type(string path, string text) => Run("type " + path + " " + text);
     protected static void Run(string command) => Assert.True(EngineConsole.Execute(command));
